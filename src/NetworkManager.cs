@@ -1,0 +1,10 @@
+using Photon.Pun;
+using UnityEngine;
+public class NetworkManager : MonoBehaviourPunCallbacks
+{
+    public override void OnEnable()
+    {
+        base.OnEnable();
+       bool isConnect = (PhotonNetwork.IsConnected == false);
+     }
+}

@@ -1,0 +1,13 @@
+using System;
+
+[Serializable]
+public class NetworkQuetionData : CustomNetwrokData
+{
+    public NetworkQuetionData(string json) : base(json)
+    {
+    }
+
+    public override int CustomDataCode => 1;
+
+ 
+}

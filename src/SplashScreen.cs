@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class SplashScreen : Screen
+{
+    protected override string ScreenName => "SplashScreen";
+
+    public SplashScreen(Transform screenContainer): base(screenContainer)
+    {
+
+    }
+}
