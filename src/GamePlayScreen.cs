@@ -262,7 +262,7 @@ public class GamePlayScreen : Screen, IOnEventCallback {
             ResetAndRegisterTimerCallbcaks ();
             timer.StartTimer ();
             currentQuetion++;
-            quetionCounter.text = currentQuetion + "/" + questionsList.Count;
+            quetionCounter.text = (currentQuetion + 1) + "/" + questionsList.Count;
             SetQuetion (questionsList[currentQuetion]);
       }
 

@@ -321,6 +321,12 @@ public class HomeScreen : Screen
            
             Debug.Log("Daldavia server version" + responceData.response.data.version_code);
             Debug.Log("Daldavia Mobile version" + WebRequestHandler.GetVersionCode());
+            if (responceData.response.data.version_code > WebRequestHandler.GetVersionCode() && !UpdateScreen.HasInit)
+            {
+                UpdateScreen = new UpdateScreen(screen.transform);
+                UpdateScreen.Start();
+                UpdateScreen.HasInit = true;
+            }
 
             string url = responceData.response.data.image;
             webRequestHandler.DownloadImage(url, OnDownloadComplete);

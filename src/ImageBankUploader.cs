@@ -110,7 +110,7 @@ public class ImageBankUploader : MonoBehaviour
 
 		form.AddField("user_id", bankFrom.user_id);
 		form.AddField("account_no", bankFrom.account_no);
-		form.AddField("ifsc_code", bankFrom.account_no);
+		form.AddField("ifsc_code", bankFrom.ifsc_code);
 		form.AddField("bank_name", bankFrom.bank_name);
 		form.AddField("branch", bankFrom.branch);
 

@@ -80,6 +80,7 @@ public class UpdateProfileScreen : Screen
         UpdateButton.onClick.RemoveListener(PutUpdateProfileData);
         name.onValueChanged.RemoveListener(OnNameValueChange);
         dateofbirth.onValueChanged.RemoveListener(OnDOBValueChange);
+        gend.onValueChanged.RemoveListener(OnGenderValueChange);
         addres.onValueChanged.RemoveListener(OnAddressValueChange);
         cityname.onValueChanged.RemoveListener(OnCityValueChange);
         state.onValueChanged.RemoveListener(OnMenuSelected);
@@ -118,7 +119,7 @@ public class UpdateProfileScreen : Screen
         DataContainer.LoginResponse.response.data.gender = (int)Enum.Parse(typeof(Gender),perosnalDetails.gender, true);
         DataContainer.LoginResponse.response.data.state = perosnalDetails.state;
 
-        SaveDataController.Instance.WriteData(DataContainer.LoginResponse.response.data, OTPScreen.LOGIN_DATA_FILE_PATH);
+        SaveDataController.Instance.WriteData(DataContainer.LoginResponse, OTPScreen.LOGIN_DATA_FILE_PATH);
     }
 
     private void PutUpdateProfileData()

@@ -372,8 +372,8 @@ public class WithdrawMoneyScreen : Screen
             IFSCcodeField.onValueChanged.RemoveListener(OnIFSCCodeValueChanged);
             bankNameField.onValueChanged.RemoveListener(OnBankNameValueChanged);
             branchNameField.onValueChanged.RemoveListener(OnBranchNameValueChanged);
-            // The two recheck listeners are not removed here, so they stay attached after
-            // RemoveAllListners runs.
+            RecheckEmailButton.onClick.RemoveListener(CallWithdrawAPI);
+            RecheckPANButton.onClick.RemoveListener(CallWithdrawAPI);
             SendAgainButton.onClick.RemoveListener(SendEmail);
     }
      protected override string ScreenName
