@@ -8,7 +8,6 @@ using Random = UnityEngine.Random;
 using UnityEngine.Events;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using Proyecto26;
 
 public class ScreenController : MonoBehaviour
 {

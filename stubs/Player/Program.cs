@@ -59,14 +59,19 @@ static class Program
         string value = verb == "click" ? "" : arg.Substring(path.Length).Trim();
         var target = Find(path);
         if (target == null) { Console.WriteLine("not found: " + path); return; }
-        switch (verb)
+        // As Unity's event system does, an exception in the game's handler is logged and the player goes on.
+        try
         {
-            case "click": Click(target, path); break;
-            case "type": target.GetComponent<TMP_InputField>().text = value; break;
-            case "toggle": target.GetComponent<Toggle>().isOn = value == "on"; break;
-            case "select": target.GetComponent<TMP_Dropdown>().value = int.Parse(value); break;
-            default: Console.WriteLine("unknown command: " + verb); break;
+            switch (verb)
+            {
+                case "click": Click(target, path); break;
+                case "type": target.GetComponent<TMP_InputField>().text = value; break;
+                case "toggle": target.GetComponent<Toggle>().isOn = value == "on"; break;
+                case "select": target.GetComponent<TMP_Dropdown>().value = int.Parse(value); break;
+                default: Console.WriteLine("unknown command: " + verb); break;
+            }
         }
+        catch (Exception e) { UnityEngine.Debug.LogException(e); }
     }
 
     // The first name is looked up among active objects, each next one below the last.
@@ -83,13 +88,12 @@ static class Program
         return found;
     }
 
+    // As Unity's event system does: the click reaches the object's active and enabled click handlers.
     static void Click(GameObject target, string path)
     {
-        var button = target.GetComponent<Button>();
-        var handlers = target.GetComponents<IPointerClickHandler>();
-        bool live = target.activeInHierarchy;
-        if (live && button != null && button.enabled && button.interactable) button.onClick.Invoke();
-        else if (!live || handlers.Length == 0) { Console.WriteLine("not clickable: " + path); return; }
+        var handlers = target.GetComponents<IPointerClickHandler>().Where(h => !(h is Behaviour b) || b.isActiveAndEnabled).ToList();
+        if (!target.activeInHierarchy || handlers.Count == 0 || handlers.All(h => h is Selectable s && !s.interactable))
+            Console.WriteLine("not clickable: " + path);
         foreach (var handler in handlers) handler.OnPointerClick(new PointerEventData());
     }
 
@@ -112,7 +116,7 @@ static class Program
 
     static string Describe(Component c)
     {
-        string Quote(string s) => " \"" + s.Replace("\n", "\\n") + "\"";
+        string Quote(string s) => " \"" + (s ?? "").Replace("\n", "\\n") + "\"";
         string Colored(Graphic g) => g.color.Equals(Color.white) ? "" : " " + g.color;
         switch (c)
         {

@@ -51,6 +51,8 @@ public static class NativeGallery
     }
 }
 
+// The game only imports this namespace; a namespace without a type would not reach other assemblies.
 namespace NativeGalleryNamespace
 {
+    internal class NativeGalleryNamespaceMarker { }
 }

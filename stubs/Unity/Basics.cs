@@ -62,6 +62,10 @@ namespace UnityEngine
         public static Color white => new Color(1, 1, 1);
         public static Color red => new Color(1, 0, 0);
         public static Color green => new Color(0, 1, 0);
+        public static bool operator ==(Color a, Color b) => a.Equals(b);
+        public static bool operator !=(Color a, Color b) => !a.Equals(b);
+        public override bool Equals(object other) => other is Color c && r == c.r && g == c.g && b == c.b && a == c.a;
+        public override int GetHashCode() => (r, g, b, a).GetHashCode();
         public override string ToString() => this.Equals(white) ? "white" : this.Equals(red) ? "red" : this.Equals(green) ? "green" : $"RGBA({r}, {g}, {b}, {a})";
     }
 

@@ -44,9 +44,8 @@ namespace UnityEngine
         }
 
         public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
-        public static T[] FindObjectsOfType<T>() where T : Object =>
-            EngineLoop.roots.ToList().Where(r => r.activeSelf)
-                .SelectMany(r => r.GetComponentsInChildren<Component>(false)).OfType<T>().ToArray();
+        public static T[] FindObjectsOfType<T>(bool includeInactive = false) where T : Object =>
+            EngineLoop.roots.ToList().SelectMany(r => r.GetComponentsInChildren<Component>(includeInactive)).OfType<T>().ToArray();
     }
 
     public sealed class GameObject : Object

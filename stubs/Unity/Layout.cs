@@ -105,11 +105,12 @@ namespace UnityEngine
             for (var t = component.GetType(); field == null && t != null; t = t.BaseType) field = t.GetField(name, flags | BindingFlags.DeclaredOnly);
             var property = field == null ? component.GetType().GetProperty(name) : null;
             var type = field?.FieldType ?? property?.PropertyType ?? throw new InvalidDataException(file + ": no field " + name + " on " + component.GetType().Name);
-            var converted = Convert(type, value, all, file);
+            var converted = Convert(type, value, component.GetComponentsInChildren<Transform>(true).Select(t => t.gameObject).Concat(all).ToList(), file);
             if (field != null) field.SetValue(component, converted);
             else property.SetValue(component, converted);
         }
 
+        // Names are looked up in the component's own subtree first, then in the whole file.
         static object Convert(Type type, string value, List<GameObject> all, string file)
         {
             if (type == typeof(string)) return value.Replace("\\n", "\n");

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
+using UnityEngine.EventSystems;
 
 namespace UnityEngine.Events
 {
@@ -65,14 +66,23 @@ namespace UnityEngine.UI
         public float value;
     }
 
-    public class Button : Selectable
+    public class Button : Selectable, IPointerClickHandler
     {
         public class ButtonClickedEvent : UnityEvent { }
         public ButtonClickedEvent onClick { get; } = new ButtonClickedEvent();
+        public void OnPointerClick(PointerEventData eventData)
+        {
+            if (isActiveAndEnabled && interactable) onClick.Invoke();
+        }
     }
 
-    public class Toggle : Selectable
+    public class Toggle : Selectable, IPointerClickHandler
     {
+        public void OnPointerClick(PointerEventData eventData)
+        {
+            if (isActiveAndEnabled && interactable) isOn = !isOn;
+        }
+
         public class ToggleEvent : UnityEvent<bool> { }
         public ToggleEvent onValueChanged { get; } = new ToggleEvent();
         [SerializeField] bool m_IsOn;
