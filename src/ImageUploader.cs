@@ -1,76 +1,86 @@
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
 
 /// <summary>
-/// One-shot uploader of the PAN form and its picture, as ImageBankUploader does for the bank form:
-/// Initialize makes its own GameObject, the setters chain, and the object destroys itself once the
-/// server replies.
+/// One-shot uploader of the PAN form and its picture, as ImageBankUploader does for the bank form.
 /// </summary>
-public class ImageUploader : MonoBehaviour
+public class ImageUploader : ImageFormUploader<ImageUploader, ImageType>
+{
+    public ImageUploader SetMyform(VerifyPanForm myform)
+    {
+        // The form's image field stays out: the picture itself goes in its own file field.
+        fields.Add(("user_id", myform.user_id.ToString()));
+        fields.Add(("pan_name", myform.pan_name));
+        fields.Add(("pan_number", myform.pan_number));
+        fields.Add(("date_of_birth", myform.date_of_birth));
+        fields.Add(("state", myform.state));
+        return this;
+    }
+}
+
+/// <summary>
+/// One-shot multipart uploader of form fields and a picture: Initialize makes its own GameObject,
+/// the setters chain, and the object destroys itself once the server replies.
+/// </summary>
+public abstract class ImageFormUploader<TUploader, TImageType> : MonoBehaviour where TUploader : ImageFormUploader<TUploader, TImageType>
 {
     Texture2D imageTexture;
     string fileName = "defaultImageName", fieldName;
-    ImageType imageType;
+    TImageType imageType;
     string url;
-    VerifyPanForm panForm;
+    protected readonly List<(string name, string value)> fields = new List<(string, string)>();
 
     UnityAction<string> OnErrorAction;
     UnityAction<string> OnCompleteAction;
 
-    public static ImageUploader Initialize()
+    public static TUploader Initialize()
     {
-        GameObject gameObject = new GameObject("ImageUploader");
-        ImageUploader uploader = gameObject.AddComponent<ImageUploader>();
-        return uploader;
+        GameObject gameObject = new GameObject(typeof(TUploader).Name);
+        return gameObject.AddComponent<TUploader>();
     }
 
-    public ImageUploader SetUrl(string serverUrl)
+    public TUploader SetUrl(string serverUrl)
     {
         url = serverUrl;
-        return this;
+        return (TUploader)this;
     }
 
-    public ImageUploader SetMyform(VerifyPanForm myform)
-    {
-        panForm = myform;
-        return this;
-    }
-
-    public ImageUploader SetTexture(Texture2D texture)
+    public TUploader SetTexture(Texture2D texture)
     {
         imageTexture = texture;
-        return this;
+        return (TUploader)this;
     }
 
-    public ImageUploader SetFileName(string filename)
+    public TUploader SetFileName(string filename)
     {
         fileName = filename;
-        return this;
+        return (TUploader)this;
     }
 
-    public ImageUploader SetFieldName(string fieldName)
+    public TUploader SetFieldName(string fieldName)
     {
         this.fieldName = fieldName;
-        return this;
+        return (TUploader)this;
     }
 
-    public ImageUploader SetType(ImageType type)
+    public TUploader SetType(TImageType type)
     {
         imageType = type;
-        return this;
+        return (TUploader)this;
     }
 
-    public ImageUploader OnError(UnityAction<string> action)
+    public TUploader OnError(UnityAction<string> action)
     {
         OnErrorAction = action;
-        return this;
+        return (TUploader)this;
     }
 
-    public ImageUploader OnComplete(UnityAction<string> action)
+    public TUploader OnComplete(UnityAction<string> action)
     {
         OnCompleteAction = action;
-        return this;
+        return (TUploader)this;
     }
 
     public void Upload()
@@ -86,28 +96,15 @@ public class ImageUploader : MonoBehaviour
     IEnumerator StartUploading()
     {
         WWWForm form = new WWWForm();
-        byte[] bytes = null;
-
         Texture2D textureToProcess = GetTextureCopy(imageTexture);
-
-        switch (imageType)
-        {
-            case ImageType.PNG:
-                bytes = textureToProcess.EncodeToPNG();
-                break;
-            case ImageType.JPG:
-                bytes = textureToProcess.EncodeToJPG();
-                break;
-        }
+        // The type's name is PNG or JPG; lower-cased it is also the extension and MIME subtype.
         string imgType = imageType.ToString().ToLower();
+        byte[] bytes = imgType == "png" ? textureToProcess.EncodeToPNG() : textureToProcess.EncodeToJPG();
 
-        // The form's image field stays out: the picture itself goes in its own file field.
-        form.AddField("user_id", panForm.user_id);
-        form.AddField("pan_name", panForm.pan_name);
-        form.AddField("pan_number", panForm.pan_number);
-        form.AddField("date_of_birth", panForm.date_of_birth);
-        form.AddField("state", panForm.state);
-
+        foreach (var field in fields)
+        {
+            form.AddField(field.name, field.value);
+        }
         form.AddBinaryData(fieldName, bytes, fileName + "." + imgType, "image/" + imgType);
 
         WWW w = new WWW(url, form);

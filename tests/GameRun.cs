@@ -16,13 +16,13 @@ public sealed class GameRun : IDisposable
     public readonly string DataDir = Temp(), PhoneDir = Temp();
     public readonly StringWriter Requests = new StringWriter();
     readonly IDisposable backend;
-    readonly int port = FreePort();
+    public readonly int Port = FreePort();
 
     public GameRun(params string[] variants)
     {
         Copy(Path.Combine(Root, "stubs/Backend/data"), DataDir);
         foreach (var variant in variants) Copy(Path.Combine(Root, "stubs/Backend/variants", variant), DataDir);
-        backend = BackendServer.Start(DataDir, port, Requests);
+        backend = BackendServer.Start(DataDir, Port, Requests);
     }
 
     public string Log => Requests.ToString();
@@ -39,7 +39,7 @@ public sealed class GameRun : IDisposable
         {
             RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false
         };
-        info.Environment["WEB_BASE_URL"] = "http://127.0.0.1:" + port;
+        info.Environment["WEB_BASE_URL"] = "http://127.0.0.1:" + Port;
         info.Environment["PERSISTENT_DATA_PATH"] = PhoneDir;
         if (relay != null) info.Environment["PHOTON_RELAY"] = relay;
         var player = Process.Start(info);
