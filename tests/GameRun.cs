@@ -8,7 +8,7 @@ using System.Net.Sockets;
 // replies over it) and the player fed a script of typed commands.
 public sealed class GameRun : IDisposable
 {
-    public const string Login = "wait 4\nclick LanguageSelectionScreen/English\nclick LanguageSelectionScreen/NextButton\n"
+    public const string Login = "wait 5\nclick LanguageSelectionScreen/English\nclick LanguageSelectionScreen/NextButton\n"
         + "type LoginScreen/PhoneNumber 9876543210\nclick LoginScreen/OTPButton\nwait 1\n"
         + "type OTPScreen/OTP 1234\nclick OTPScreen/Submit\nwait 2\n";
 

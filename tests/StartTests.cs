@@ -1,15 +1,31 @@
+using System.IO;
 using Xunit;
 
 // Jobs 1 and 2: the splash, the version check and the language selection.
 public class StartTests
 {
     [Fact]
-    public void SplashThenVersionCheckThenLanguageSelection()
+    public void SplashThenVersionCheckThenLanguageSelectionOrOldVersion()
     {
         using var run = new GameRun();
-        var screen = run.Play("show\nwait 4\nshow\n");
+        var screen = run.Play("show\nwait 5\nshow\n");
         Assert.Contains("SplashScreen", screen.Split("LanguageSelectionScreen")[0]);
         Assert.Contains("NextButton", screen);
         Assert.Contains("getUpdatedVersion", run.Log);
+
+        using var newer = new GameRun("new-version");
+        screen = newer.Play("wait 5\nshow\nclick VersionCheckScreen/DownloadButton\n");
+        Assert.Contains("OldVersion \"A new version is available.\"\n      DownloadButton [button]", screen);
+        Assert.DoesNotContain("LanguageSelectionScreen", screen);
+        Assert.Contains("OpenURL https://quiz.example/", screen);
+    }
+
+    [Fact]
+    public void LanguageTogglesStoreTheKeyAndNextGoesToLogin()
+    {
+        using var run = new GameRun();
+        var screen = run.Play("wait 5\ntoggle LanguageSelectionScreen/Hindi on\nclick LanguageSelectionScreen/NextButton\nshow\n");
+        Assert.Contains("\"Language Key\": \"Hindi\"", File.ReadAllText(Path.Combine(run.PhoneDir, "PlayerPrefs.json")));
+        Assert.Contains("LoginScreen \"Login with your phone number\"\n    PhoneNumber [input \"\"]", screen);
     }
 }

@@ -70,9 +70,9 @@ public static class BackendServer
     static string OneLine(string body)
     {
         var text = new StringBuilder();
-        foreach (var c in body.Length > 300 ? body.Substring(0, 300) : body)
+        foreach (var c in body.Length > 700 ? body.Substring(0, 700) : body)
             text.Append(char.IsControl(c) ? ' ' : c);
-        return body.Length > 300 ? text + "..." : text.ToString();
+        return body.Length > 700 ? text + "..." : text.ToString();
     }
 
     static string ContentType(string file)

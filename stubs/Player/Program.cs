@@ -127,6 +127,7 @@ static class Program
             case Toggle t: return t.isOn ? " [on]" : " [off]";
             case Slider s: return " [slider " + s.value.ToString("0.00") + "]";
             case Button b: return b.enabled && b.interactable ? " [button]" : " [button off]";
+            case AudioSource a: return a.mute ? " [muted]" : "";
             case Image i when (i.overrideSprite ?? i.sprite) != null:
                 var sprite = i.overrideSprite ?? i.sprite;
                 return " <" + (string.IsNullOrEmpty(sprite.name) ? "picture " + sprite.texture.width + "x" + sprite.texture.height : sprite.name) + ">";

@@ -52,6 +52,9 @@ namespace UnityEngine
                         int paren = spec.IndexOf('(');
                         var typeName = paren < 0 ? spec : spec.Substring(0, paren);
                         var component = go.AddInternal(FindType(typeName.Trim(), file));
+                        // As Unity's serializer: a string field starts as "", never null.
+                        foreach (var f in Cloner.SerializedFields(component.GetType()))
+                            if (f.FieldType == typeof(string) && f.GetValue(component) == null) f.SetValue(component, "");
                         if (paren >= 0)
                             foreach (var assignment in spec.Substring(paren + 1, spec.Length - paren - 2).Split("; "))
                             {

@@ -1,0 +1,76 @@
+using System.IO;
+using System.Text.RegularExpressions;
+using Xunit;
+
+// Jobs 3 to 6: login by phone number, registration, the OTP and the saved login.
+public class LoginTests
+{
+    static readonly string Start = GameRun.Login.Split("type")[0], ToOtp = GameRun.Login.Split("type OTPScreen")[0];
+
+    [Fact]
+    public void LoginOpensTheOtpScreenOrShowsTheRefusal()
+    {
+        using var run = new GameRun();
+        Assert.Contains("OTPScreen \"Enter the OTP sent to\"\n    PhoneNumber \"+91 9876543210\"", run.Play(ToOtp + "show\n"));
+        Assert.Contains("Login 200 {\"user_name\":\"9876543210\",\"language\":\"en\"}", run.Log);
+
+        using var refused = new GameRun("refused");
+        var screen = refused.Play(ToOtp + "show\n");
+        Assert.Contains("GenricDialogue\n    Message \"Invalid Mobile Number Or User Not Registered.\"", screen);
+        Assert.DoesNotContain("OTPScreen", screen);
+    }
+
+    [Fact]
+    public void SignUpOpensTheOtpScreenOrShowsTheRefusalAndSendsNothingForABadMobile()
+    {
+        static string SignUp(string mobile) => "type RegistrationScreen/UserName Rahul\ntype RegistrationScreen/Email rahul@mail.example\n"
+            + $"type RegistrationScreen/MobileNumber {mobile}\ntype RegistrationScreen/PromoCode FRIEND10\nclick RegistrationScreen/RegisterButton\nwait 1\nshow\n";
+        var register = Start + "click LoginScreen/RegisterButton\n";
+        using var run = new GameRun();
+        var shows = run.Play(register + SignUp("98765x") + SignUp("9876543210")).Split("Canvas\n");
+        Assert.Contains("RegistrationScreen \"Register\"", shows[1]);
+        Assert.Contains("OTPScreen \"Enter the OTP sent to\"\n    PhoneNumber \"+91 9876543210\"", shows[2]);
+        Assert.Single(Regex.Matches(run.Log, "SignUp"));
+        Assert.Contains("SignUp 200 {\"username\":\"Rahul\",\"email\":\"rahul@mail.example\",\"password\":\"\",\"mobile_number\":9876543210,\"invite_code\":\"FRIEND10\"", run.Log);
+
+        using var refused = new GameRun("refused");
+        var screen = refused.Play(register + SignUp("9876543210"));
+        Assert.Contains("GenricDialogue\n    Message \"Mobile number already registered.\"", screen);
+        Assert.DoesNotContain("OTPScreen", screen);
+    }
+
+    // An expired OTP needs its 10 minutes to pass, too long for a test.
+    [Fact]
+    public void OtpChecksTheCodeTakesTheSmsResendsAfterTheCountdownAndSavesTheLogin()
+    {
+        using var run = new GameRun();
+        var shows = run.Play(ToOtp + "click OTPScreen/Submit\nshow\nclick GenricDialogue/Hide\ntype OTPScreen/OTP 1111\nclick OTPScreen/Submit\nshow\n"
+            + "click GenricDialogue/Hide\nsms 1234 is your OTP\nclick OTPScreen/ResendOTP\nshow\nwait 30\nclick OTPScreen/ResendOTP\nclick OTPScreen/Submit\nwait 2\nshow\n").Split("Canvas\n");
+        Assert.Contains("GenricDialogue\n    Message \"Please enter the OTP\"", shows[1]);
+        Assert.Contains("GenricDialogue\n    Message \"Wrong OTP entered.\"", shows[2]);
+        Assert.DoesNotContain("verifyOtp", run.Log.Split("resendOtp")[0]);
+        Assert.Matches("OTP \\[input \"1234\"\\]\n.*\n.*\n    ResendOTPCount \"00:2\\d\"", shows[3]);
+        Assert.DoesNotContain("GenricDialogue", shows[3]);
+        Assert.Single(Regex.Matches(run.Log, "resendOtp 200 \\{\"mobile_number\":9876543210\\}"));
+        Assert.Contains("verifyOtp 200 {\"otp\":\"1234\",\"device_id\":\"emulator\",\"device_type\":\"Android\",\"language\":\"en\",\"user_id\":25", run.Log);
+        Assert.Contains("HomeScreen", shows[4]);
+        Assert.True(File.Exists(Path.Combine(run.PhoneDir, "LoginData")));
+    }
+
+    [Fact]
+    public void SavedLoginGoesHomeAfterLanguageSelectionAndSignOutDeletesIt()
+    {
+        using var run = new GameRun();
+        run.Play(GameRun.Login);
+        string saved = Path.Combine(run.PhoneDir, "LoginData"), prefs = Path.Combine(run.PhoneDir, "PlayerPrefs.json");
+        Assert.True(File.Exists(saved) && File.Exists(prefs));
+        int before = run.Log.Length;
+        var shows = run.Play("wait 5\nclick LanguageSelectionScreen/NextButton\nwait 2\nshow\nclick HomeScreen/Menu\nclick MenuScreen/SignOutButton\nshow\n"
+            + "wait 5\nclick LanguageSelectionScreen/NextButton\nshow\n").Split("Canvas\n");
+        Assert.DoesNotContain("/Login ", run.Log.Substring(before));
+        Assert.Contains("HomeScreen\n    PlayerPic [button] <picture 8x8>\n    MoneyText \"80.956\"", shows[1]);
+        Assert.Contains("SplashScreen", shows[2]);
+        Assert.False(File.Exists(saved) || File.Exists(prefs));
+        Assert.Contains("LoginScreen", shows[3]);
+    }
+}
