@@ -52,7 +52,7 @@ namespace UnityEngine
     {
         internal readonly List<Component> components = new List<Component>();
         internal bool keepOnLoad;
-        bool active = true;
+        internal bool active = true;
 
         public GameObject(string name) : this(name, true) { }
         internal GameObject(string name, bool inScene)
@@ -127,7 +127,7 @@ namespace UnityEngine
     public class Transform : Component, IEnumerable
     {
         internal readonly List<Transform> children = new List<Transform>();
-        Transform parentTransform;
+        internal Transform parentTransform;
         public Vector3 localPosition, localScale = Vector3.one, localEulerAngles;
 
         public Transform parent { get => parentTransform; set => SetParent(value); }
@@ -336,11 +336,10 @@ namespace UnityEngine
 
     static class HierarchyExtensions
     {
-        internal static void SetActiveSilently(this GameObject go, bool value) =>
-            typeof(GameObject).GetField("active", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(go, value);
+        internal static void SetActiveSilently(this GameObject go, bool value) => go.active = value;
         internal static void AttachSilently(this Transform child, Transform parent)
         {
-            typeof(Transform).GetField("parentTransform", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(child, parent);
+            child.parentTransform = parent;
             parent.children.Add(child);
         }
     }
