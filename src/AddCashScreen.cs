@@ -139,7 +139,7 @@ public class AddCashScreen : Screen
     {
         CouponCodeResponceData couponCodeResponce = JsonUtility.FromJson<CouponCodeResponceData>(json);
         StatusText.text = couponCodeResponce.response.message;
-        couponData = couponCodeResponce.response.data;
+        couponData = couponCodeResponce.response.status ? couponCodeResponce.response.data : null;
     }
 
     protected override string ScreenName => "AddCashScreen";

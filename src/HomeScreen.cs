@@ -383,6 +383,7 @@ public class HomeScreen : Screen
     private void OnRecieveBannerResponse(string json, bool success)
     {
         JsonBannerResponseData bannerData = JsonUtility.FromJson<JsonBannerResponseData>(json);
+        adHolder.DestroyAllChildren();
         // Each banner image is downloaded separately, so banners appear in completion order, not
         // list order.
         for (int i = 0; i < bannerData.response.data.Count; i++)
@@ -394,8 +395,6 @@ public class HomeScreen : Screen
 
     private void OnBannerImageDownload(Sprite sprite)
     {
-        // A new banner object is added per download and nothing here clears AdHolder, so loading
-        // banners again adds more.
         GameObject imgObj = GameObject.Instantiate(adPrefab, adHolder);
         imgObj.GetComponent<Image>().sprite = sprite;
     }

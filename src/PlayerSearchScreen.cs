@@ -22,6 +22,7 @@ public class PlayerSearchScreen : Screen, IOnEventCallback, IInRoomCallbacks
   private TextMeshProUGUI player2Name;
   private Button cancle;
   private ProfileData profileData;
+  private bool allPlayersJoined;
   private LoginResponceData data => DataContainer.LoginResponse; 
    
 
@@ -58,6 +59,10 @@ public class PlayerSearchScreen : Screen, IOnEventCallback, IInRoomCallbacks
     string profilePic = aa.response.data.image;
 
     webRequestHandler.DownloadImage(profilePic, OnDownloadComplete);
+    if (allPlayersJoined)
+    {
+      OnAllPlayersJoin();
+    }
   }
 
   private void OnDownloadComplete(Sprite sprite)
@@ -115,8 +120,16 @@ public class PlayerSearchScreen : Screen, IOnEventCallback, IInRoomCallbacks
 
   }
 
+  /// <summary>
+  /// Sends our profile once the room is full and the profile has loaded, whichever comes last.
+  /// </summary>
   public void OnAllPlayersJoin()
   {
+    allPlayersJoined = true;
+    if (profileData == null)
+    {
+      return;
+    }
     object content = new NetworkProfileData(JsonUtility.ToJson(profileData));
     // Receivers is Others, so the sender never gets its own profile back.
     PhotonNetwork.RaiseEvent(1, content, new RaiseEventOptions { Receivers = ReceiverGroup.Others }, SendOptions.SendReliable);
@@ -135,6 +148,8 @@ public class PlayerSearchScreen : Screen, IOnEventCallback, IInRoomCallbacks
         Debug.Log("opponent Data " + opponentData.Json);
         // Stored statically so the gameplay screen can show the opponent once the match starts.
         GamePlayScreen.OpponentData = JsonUtility.FromJson<ProfileData>(opponentData.Json);
+        player2Name.text = GamePlayScreen.OpponentData.name;
+        webRequestHandler.DownloadImage(GamePlayScreen.OpponentData.image, OnDownloadComplete1);
 
         break;
     }

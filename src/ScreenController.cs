@@ -210,12 +210,6 @@ public class ScreenController : MonoBehaviour
     {
         LeaderboardScreen screen = new LeaderboardScreen(transform);
 
-        screen.OnClickMoreButton = () =>
-        {
-            Debug.Log("On click more");
-            ShowMenuScreen();
-        };
-
         screen.OnClickWalletButton = () =>
         {
             Debug.Log("On click addmoney");
@@ -224,6 +218,7 @@ public class ScreenController : MonoBehaviour
 
         screen.OnClickBackButton = () => { ShowHomeScreen(); };
 
+        RegisterFooterButton(screen);
         SwitchScreen(screen);
     }
 
@@ -238,6 +233,7 @@ public class ScreenController : MonoBehaviour
     {
         var screen = new MyQuizScreen(transform);
         screen.OnClickBackButton = () => { ShowHomeScreen(); };
+        RegisterFooterButton(screen);
         SwitchScreen(screen);
     }
 
@@ -365,6 +361,7 @@ public class ScreenController : MonoBehaviour
         {
             var settingsScreen = new SettingsScreen(transform);
 
+            backgroundScreen.Hide();
             SwitchScreen(settingsScreen);
 
             settingsScreen.OnBackAction = () =>

@@ -179,6 +179,7 @@ public class TournamentGameplayScreen : Screen
         ResetAndRegisterTimerCallbcaks();
         timer.StartTimer();
         currentQuetion++;
+        myOptionIndex = -1;
         quetionCounter.text = (currentQuetion + 1) + "/" + questionsList.Count;
         SetQuetion(questionsList[currentQuetion]);
     }

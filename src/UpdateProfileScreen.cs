@@ -7,15 +7,7 @@ using UnityEngine.UI;
 
 public class UpdateProfileScreen : Screen
 {
-    private string fullname;
-    private string dob;
-    private Gender gender;
-    private string address;
-    private string city;
-    private string pincode;
-
     public TMP_Dropdown state;
-    private string country;
     private List<TMP_Dropdown.OptionData> options;
     private TMP_Dropdown.OptionData selectedOption;
     Dialog dialog;
@@ -62,14 +54,7 @@ public class UpdateProfileScreen : Screen
     {
         base.AddListeners();
         UpdateButton.onClick.AddListener(PutUpdateProfileData );
-        name.onValueChanged.AddListener(OnNameValueChange);
-        dateofbirth.onValueChanged.AddListener(OnDOBValueChange);
-        gend.onValueChanged.AddListener(OnGenderValueChange);
-        addres.onValueChanged.AddListener(OnAddressValueChange);
-        cityname.onValueChanged.AddListener(OnCityValueChange);
         state.onValueChanged.AddListener(OnMenuSelected);
-        pin.onValueChanged.AddListener(OnPinValueChange);
-        countryname.onValueChanged.AddListener(OnCountryValueChange);
 
     }
 
@@ -78,14 +63,7 @@ public class UpdateProfileScreen : Screen
     {
         base.RemoveAllListners();
         UpdateButton.onClick.RemoveListener(PutUpdateProfileData);
-        name.onValueChanged.RemoveListener(OnNameValueChange);
-        dateofbirth.onValueChanged.RemoveListener(OnDOBValueChange);
-        gend.onValueChanged.RemoveListener(OnGenderValueChange);
-        addres.onValueChanged.RemoveListener(OnAddressValueChange);
-        cityname.onValueChanged.RemoveListener(OnCityValueChange);
         state.onValueChanged.RemoveListener(OnMenuSelected);
-        pin.onValueChanged.RemoveListener(OnPinValueChange);
-        countryname.onValueChanged.RemoveListener(OnCountryValueChange);
     }
 
 
@@ -124,9 +102,9 @@ public class UpdateProfileScreen : Screen
 
     private void PutUpdateProfileData()
     {
-        UpdateProfileform form = new UpdateProfileform(loginData.user_id, loginData.language,  fullname, loginData.email, dob, loginData.phone,
-            address, city, selectedOption.text, country,  pincode, Enum.GetName(typeof(Gender), gender), "true");
-        Debug.Log(Enum.GetName(typeof(Gender), gender));
+        UpdateProfileform form = new UpdateProfileform(loginData.user_id, loginData.language,  name.text, loginData.email, dateofbirth.text, loginData.phone,
+            addres.text, cityname.text, selectedOption.text, countryname.text,  pin.text, Enum.GetName(typeof(Gender), gend.value), "true");
+        Debug.Log(Enum.GetName(typeof(Gender), gend.value));
         webRequestHandler.Post(UPDATE_PROFILE_URL, JsonUtility.ToJson(form), OnUpdateRequestProcessed);
     }
     private void OnUpdateRequestProcessed(string json, bool success)
@@ -151,37 +129,9 @@ public class UpdateProfileScreen : Screen
         cityname.text = data.city;
         pin.text = data.pincode;
         countryname.text = data.country;
+        state.value = options.FindIndex(x => x.text == data.state);
 
 
-    }
-    void OnNameValueChange(string name)
-    {
-            fullname = name;
-    }
-    void OnDOBValueChange(string dob)
-    {
-        this.dob = dob;
-    }
-    void OnGenderValueChange(int gender)
-    {
-        this.gender = (Gender)gender;
-    }
-    void OnAddressValueChange(string address)
-    {
-        this.address = address;
-    }
-    void OnCityValueChange(string city)
-    {
-        this.city = city;
-    }
-
-    void OnPinValueChange(string pin)
-    {
-        this.pincode = pin;
-    }
-    void OnCountryValueChange(string country)
-    {
-        this.country = country;
     }
 }
 

@@ -18,6 +18,7 @@ namespace UnityEngine
 
         public static T FromJson<T>(string json)
         {
+            if (string.IsNullOrEmpty(json)) return default;
             JToken token;
             try { token = Parse(json); }
             catch (JsonException e) { throw new ArgumentException("JSON parse error: " + e.Message, e); }
