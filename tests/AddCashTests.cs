@@ -1,4 +1,5 @@
 using System.IO;
+using System.Text.RegularExpressions;
 using Xunit;
 
 // Job 13: add cash: the amount buttons, the coupon, the payment page and the transaction with the balance refresh.
@@ -8,21 +9,27 @@ public class AddCashTests
     public void AmountButtonsCouponPaymentPageThenTransactionAndNewBalance()
     {
         using var run = new GameRun();
+        run.Reply("applyCouponCode.json", "{\"response\":{\"status\":false,\"message\":\"Invalid coupon code.\"}}");
         var player = run.Start(GameRun.Login + "click HomeScreen/AddMoney\nwait 1\nclick AddCashScreen/Rs50Button\nshow\n"
-            + "click AddCashScreen/Rs100Button\nshow\nclick AddCashScreen/Rs500Button\ntype AddCashScreen/EnterCouponCode SAVE10\n"
+            + "click AddCashScreen/Rs100Button\nshow\ntype AddCashScreen/EnterCouponCode BAD\nclick AddCashScreen/ApplyCode\nwait 1\nshow\n"
+            + "click AddCashScreen/AddCashButton\nwait 2\nclick AddCashScreen/Rs500Button\ntype AddCashScreen/EnterCouponCode SAVE10\n"
             + "click AddCashScreen/ApplyCode\nwait 1\nshow\nwait 2\nclick AddCashScreen/AddCashButton\nwait 2\nshow\n");
         const string status = "statusText \"Coupon applied: Rs.10 off.\"";
         var shown = "";
+        for (string line; !shown.Contains("Invalid coupon code.") && (line = player.StandardOutput.ReadLine()) != null;) shown += line + "\n";
+        run.Reply("applyCouponCode.json", File.ReadAllText(Path.Combine(GameRun.Root, "stubs/Backend/data/applyCouponCode.json")));
         for (string line; !shown.Contains(status) && (line = player.StandardOutput.ReadLine()) != null;) shown += line + "\n";
         run.Reply("profile.json", File.ReadAllText(Path.Combine(run.DataDir, "profile.json")).Replace("50.456", "150"));
         var shows = (shown + player.StandardOutput.ReadToEnd()).Split("Canvas\n");
         Assert.Contains("CurrentBalanceAmount \"80.956\"\n    AmountToAdd [input \"50\"]", shows[1]);
         Assert.Contains("AmountToAdd [input \"100\"]", shows[2]);
-        Assert.Contains("AmountToAdd [input \"500\"]", shows[3]);
-        Assert.Contains(status, shows[3]);
-        Assert.Contains("WebView https://quiz.gardavo.com/dev_quiz/Home/addMoney?user_id=25&amount=500&order_id=25", shows[3]);
-        Assert.Contains("CurrentBalanceAmount \"180.5\"", shows[4]);
-        Assert.Matches("applyCouponCode 200 .*\"coupon_code\":\"SAVE10\"(.|\n)*updateTransactions 200 \\{\"user_id\":25,\"order_id\":2512345,"
-            + "\"txn_amount\":500,.*\"coupon_id\":3,\"discount_amount\":10(.|\n)*/profile 200", run.Log);
+        Assert.Contains("statusText \"Invalid coupon code.\"", shows[3]);
+        Assert.Contains("AmountToAdd [input \"500\"]", shows[4]);
+        Assert.Contains(status, shows[4]);
+        Assert.Contains("WebView https://quiz.gardavo.com/dev_quiz/Home/addMoney?user_id=25&amount=500&order_id=25", shows[4]);
+        Assert.Contains("CurrentBalanceAmount \"180.5\"", shows[5]);
+        Assert.Single(Regex.Matches(run.Log, "updateTransactions"));
+        Assert.Matches("\"coupon_code\":\"BAD\".*\n.*/profile 200(.|\n)*applyCouponCode 200 .*\"coupon_code\":\"SAVE10\"(.|\n)*"
+            + "updateTransactions 200 \\{\"user_id\":25,\"order_id\":2512345,\"txn_amount\":500,.*\"coupon_id\":3,\"discount_amount\":10(.|\n)*/profile 200", run.Log);
     }
 }

@@ -10,7 +10,8 @@ using System.Threading.Tasks;
 using Xunit;
 
 // Job 12: two players over the Photon relay find each other for the same battle, swap profiles, play every
-// question with their answers crossing over and both reach the result screen with the same scores, mirrored.
+// question with their answers crossing over and both reach the result screen with the same scores, mirrored; then
+// one searches on from the result screen and the other, still connected, joins that room at once for a second battle.
 public class BattleTests
 {
     static string Q(int first) => $"{{\"question\":\"Q\",\"options\":[{{\"options\":\"A\",\"correct_answer\":{first}}},{{\"options\":\"B\",\"correct_answer\":{1 - first}}}]}}";
@@ -25,22 +26,43 @@ public class BattleTests
         int port = GameRun.FreePort();
         var config = Path.GetRelativePath(Path.Combine(GameRun.Root, "tests"), AppContext.BaseDirectory);
         using var relay = Process.Start(new ProcessStartInfo("dotnet", $"{Path.Combine(GameRun.Root, "stubs/Relay", config, "Relay.dll")} {port}") { RedirectStandardOutput = true });
-        var script = GameRun.Login + "toggle HomeScreen/BattleTab on\nwait 1\nclick HomeScreen/Content/BattleCard(Clone)\nwait 1\n"
-            + "click BattleLeaderboard/PlayButton\nwait 1\nclick PaymentConfirmationScreen/PlayButton\n"
-            + string.Concat(Enumerable.Repeat("click GamePlayScreen/OptionsContainer/AnsButton(Clone)\nwait 0.5\nshow\n", 100));
+        int rooms = 0;
+        relay.OutputDataReceived += (s, e) => { if (e.Data?.Contains(" created by ") == true) Interlocked.Increment(ref rooms); };
+        relay.BeginOutputReadLine();
+        const string battle = "toggle HomeScreen/BattleTab on\nwait 1\nclick HomeScreen/Content/BattleCard(Clone)\nwait 1\n"
+            + "click BattleLeaderboard/PlayButton\nwait 1\nclick PaymentConfirmationScreen/PlayButton\n";
+        const string answer = "click GamePlayScreen/OptionsContainer/AnsButton(Clone)\nwait 0.5\nshow\n";
         var players = new List<Process> { relay };
         try
         {
-            players.AddRange(new[] { run1, run2 }.Select(r => r.Start(script, "127.0.0.1:" + port)));
-            var shown = await Task.WhenAll(players.Skip(1).Select(Result));
-            int rahul = Score(shown[0], "Rahul Sharma"), priya = Score(shown[0], "Priya Singh");
-            Assert.Equal(2 * (6 + 1 + 1), rahul + priya); // two rounds right on both sides: 6 to the faster, 1 to each
-            Assert.Equal(new[] { Title(rahul, priya), Title(priya, rahul) }, shown.Select(s => s[0]));
-            Assert.Equal(new[] { rahul, priya }, new[] { Score(shown[1], "Rahul Sharma"), Score(shown[1], "Priya Singh") });
-            foreach (var (run, score) in new[] { (run1, rahul), (run2, priya) })
+            // Rahul searches on when the result's countdown ends; Priya cancels it and stays connected.
+            var rahul = run1.Start(GameRun.Login + battle + Repeat(answer, 300), "127.0.0.1:" + port);
+            var priya = run2.Start(GameRun.Login + battle + Repeat(answer + "click ResultScreen/Cancle\n", 100), "127.0.0.1:" + port, true);
+            players.AddRange(new[] { rahul, priya });
+            var output = new[] { rahul, priya }.Select(Output).ToArray();
+            string[][] Shown() => output.Select(o => { lock (o) return Battles(o.ToString()); }).ToArray();
+            // Once Rahul waits in a room of his own, Priya starts the next battle and joins it at once.
+            Assert.True(SpinWait.SpinUntil(() => rooms == 2 && Shown().All(b => b.Length == 1), 120000));
+            priya.StandardInput.Write(battle + Repeat(answer, 100));
+            priya.StandardInput.Close();
+            Assert.True(SpinWait.SpinUntil(() => Shown().All(b => b.Length == 2), 120000));
+            var battles = Shown();
+            Assert.Contains("Playername2 \"Priya Singh\"", battles[0][0]);
+            Assert.Contains("Playername2 \"Rahul Sharma\"", battles[1][0]);
+            var scores = new List<int>();
+            for (int i = 0; i < 2; i++)
             {
-                SpinWait.SpinUntil(() => run.Log.Contains("BattleResult"), 5000);
-                Assert.Matches($"joinGameWalletAmount(.|\n)*JoinBattle(.|\n)*BattleResult .*\"score\":{score},", run.Log);
+                var shown = battles.Select(b => Result(b[i])).ToArray();
+                int rahulScore = Score(shown[0], "Rahul Sharma"), priyaScore = Score(shown[0], "Priya Singh");
+                Assert.Equal(2 * (6 + 1 + 1), rahulScore + priyaScore); // two rounds right on both sides: 6 to the faster, 1 to each
+                Assert.Equal(new[] { Title(rahulScore, priyaScore), Title(priyaScore, rahulScore) }, shown.Select(s => s[0]));
+                Assert.Equal(new[] { rahulScore, priyaScore }, new[] { Score(shown[1], "Rahul Sharma"), Score(shown[1], "Priya Singh") });
+                scores.AddRange(new[] { rahulScore, priyaScore });
+            }
+            foreach (var (run, score, next) in new[] { (run1, scores[0], scores[2]), (run2, scores[1], scores[3]) })
+            {
+                SpinWait.SpinUntil(() => Regex.Matches(run.Log, "BattleResult").Count == 2, 5000);
+                Assert.Matches($"joinGameWalletAmount(.|\n)*JoinBattle(.|\n)*BattleResult .*\"score\":{score},(.|\n)*BattleResult .*\"score\":{next},", run.Log);
             }
             Assert.Contains("BattleQuestion", run1.Log + run2.Log);
         }
@@ -50,17 +72,32 @@ public class BattleTests
         }
     }
 
+    static string Repeat(string commands, int times) => string.Concat(Enumerable.Repeat(commands, times));
+
     static string Title(int my, int other) => my > other ? "You Win" : my < other ? "You Lose" : "Draw";
 
     static int Score(string[] result, string name) => int.Parse(result[Array.IndexOf(result, name) + 1]);
 
-    // The result screen as the player shows it: the title, then name and score of either panel.
-    static async Task<string[]> Result(Process player)
+    // What the player prints, as it prints it.
+    static StringBuilder Output(Process player)
     {
-        var seen = new StringBuilder();
-        for (string line; (line = await player.StandardOutput.ReadLineAsync()) != null && !line.Contains("StartingBattleText");) seen.AppendLine(line);
-        var text = seen.ToString();
-        return Regex.Matches(text.Substring(Math.Max(0, text.LastIndexOf(" WinLoseText"))), " (?:WinLoseText|PlayerName|Score) \"(?:Score: )?(.*)\"")
-            .Select(m => m.Groups[1].Value).ToArray();
+        var text = new StringBuilder();
+        player.OutputDataReceived += (s, e) => { lock (text) text.AppendLine(e.Data); };
+        player.BeginOutputReadLine();
+        return text;
     }
+
+    // Each battle as the player shows it: from its search screen to the first show of its result screen.
+    static string[] Battles(string text)
+    {
+        var battles = new List<string>();
+        for (int from = 0, end; (from = text.IndexOf("PlayerSearchScreen", from)) >= 0 && (end = text.IndexOf("StartingBattleText", from)) >= 0; from = end)
+            battles.Add(text[from..end]);
+        return battles.ToArray();
+    }
+
+    // The result screen: the title, then name and score of either panel.
+    static string[] Result(string text) =>
+        Regex.Matches(text.Substring(Math.Max(0, text.LastIndexOf(" WinLoseText"))), " (?:WinLoseText|PlayerName|Score) \"(?:Score: )?(.*)\"")
+            .Select(m => m.Groups[1].Value).ToArray();
 }

@@ -32,7 +32,8 @@ public sealed class GameRun : IDisposable
     // Runs one player to the end of the script and gives what it printed.
     public string Play(string script, string relay = null) => Start(script, relay).StandardOutput.ReadToEnd();
 
-    public Process Start(string script, string relay = null)
+    // The player's input stays open for more commands when `more` is set.
+    public Process Start(string script, string relay = null, bool more = false)
     {
         var config = Path.GetRelativePath(Path.Combine(Root, "tests"), AppContext.BaseDirectory);
         var info = new ProcessStartInfo("dotnet", Path.Combine(Root, "stubs/Player", config, "Player.dll"))
@@ -46,7 +47,7 @@ public sealed class GameRun : IDisposable
         player.ErrorDataReceived += (s, e) => { };
         player.BeginErrorReadLine();
         player.StandardInput.Write(script);
-        player.StandardInput.Close();
+        if (!more) player.StandardInput.Close();
         return player;
     }
 

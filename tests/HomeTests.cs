@@ -12,9 +12,10 @@ public class HomeTests
         using var run = new GameRun();
         var shows = run.Play(GameRun.Login + "show\ntoggle HomeScreen/BattleTab on\nwait 1\nshow\n" + Open("NotificationBg", "NotificationScreen")
             + Open("PlayerPic", "ProfileScreen") + Open("AddMoney", "AddCashScreen") + Open("MyQuiz", "MyQuizScreen")
-            + Open("LeaderBoard", "Leaderboard") + Open("Share", "Refer&EarnScreen") + "click HomeScreen/Menu\nshow\n").Split("Canvas\n");
+            + Open("LeaderBoard", "Leaderboard") + Open("Share", "Refer&EarnScreen") + "click HomeScreen/Menu\nwait 1\nshow\n").Split("Canvas\n");
         Assert.Contains("PlayerPic [button] <picture 8x8>\n    MoneyText \"80.956\"", shows[1]);
         Assert.Equal(2, Regex.Matches(shows[1], "AdButton\\(Clone\\) <picture 8x8>").Count);
+        Assert.Equal(2, Regex.Matches(shows[^1], "AdButton\\(Clone\\)").Count);
         Assert.Matches("TournamentCard\\(Clone\\) \\[button\\]\n.*\n        Name \"Daily GK Tournament\"(.|\n)*Name \"Sports Special\"(.|\n)*Name \"Weekend Mega Quiz\"", shows[1]);
         Assert.Matches("BattleCard\\(Clone\\) \\[button\\]\n(.*\n){2}        Name \"Quick Battle\"(.|\n)*Name \"Cash Battle\"", shows[2]);
         Assert.DoesNotContain("TournamentCard", shows[2]);

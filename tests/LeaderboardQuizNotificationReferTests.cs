@@ -8,7 +8,10 @@ public class LeaderboardQuizNotificationReferTests
     public void GlobalLeaderboardShowsPodiumAndCards()
     {
         using var run = new GameRun();
-        var screen = run.Play(GameRun.Login + "click HomeScreen/Footer/LeaderBoard\nwait 1\nshow\n");
+        var screen = run.Play(GameRun.Login + "click HomeScreen/Footer/LeaderBoard\nwait 1\nshow\nclick Leaderboard/Menu\nclick MenuScreen/AboutUS\n"
+            + "click MenuScreen/Back\nclick Leaderboard/MyQuiz\nshow\n");
+        Assert.Single(Regex.Matches(screen, "WebView "));
+        Assert.StartsWith("  MyQuizScreen", screen.Split("Canvas\n")[^1]);
         for (int i = 0; i < 3; i++)
             Assert.Contains($"GL{i + 1}Image <picture 8x8>\n      GL{i + 1}Name \"{new[] { "Priya", "Amit", "Sneha" }[i]}\"\n"
                 + $"      GL{i + 1}Amount \"Rs.{new[] { 1250, 980, 760 }[i]}\"\n      GL{i + 1}Rank \"{i + 1}\"", screen);
@@ -20,7 +23,8 @@ public class LeaderboardQuizNotificationReferTests
     public void MyQuizShowsACardPerQuiz()
     {
         using var run = new GameRun();
-        var screen = run.Play(GameRun.Login + "click HomeScreen/Footer/MyQuiz\nwait 1\nshow\n");
+        var screen = run.Play(GameRun.Login + "click HomeScreen/Footer/MyQuiz\nwait 1\nshow\nclick MyQuizScreen/Share\nshow\n");
+        Assert.StartsWith("  Refer&EarnScreen", screen.Split("Canvas\n")[^1]);
         Assert.Contains("MyquizCard(Clone)\n        Kind \"Tournament\"\n        Name \"Daily GK Tournament\"\n        Date \"2024-01-01 18:30\"\n"
             + "        Type \"Tournament\"\n        Won \"Won Rs.50\"\n        Rank \"Rank #3\"\n      MyquizCard(Clone)\n        Kind \"Battle\"\n"
             + "        Name \"Quick Battle\"", screen);

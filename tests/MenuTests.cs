@@ -23,6 +23,7 @@ public class MenuTests
         Assert.Contains("SoundText \"OFF\"", screen);
         Assert.Contains("VibrationText \"OFF\"", screen);
         Assert.Contains("GameAudioSource [muted]", screen);
+        Assert.Single(Regex.Matches(run.Log, "TournamentLeaderboard 200"));
         Assert.Contains("\"Hindi\"", File.ReadAllText(Path.Combine(run.PhoneDir, "PlayerPrefs.json")));
 
         screen = run.Play("wait 5\nclick LanguageSelectionScreen/NextButton\nwait 1\nclick HomeScreen/Footer/Menu\n"

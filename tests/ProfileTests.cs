@@ -29,12 +29,15 @@ public class ProfileTests
     public void UpdateProfileFillsTheFormPostsTheEditsAndKeepsTheSavedLogin()
     {
         using var run = new GameRun();
-        run.Reply("personal_details.json", File.ReadAllText(Path.Combine(run.DataDir, "personal_details.json")).Replace("Rahul Sharma", "Rahul Verma"));
+        run.Reply("personal_details.json", File.ReadAllText(Path.Combine(run.DataDir, "personal_details.json")).Replace("Rahul Sharma", "Rahul Verma").Replace("Male", "Female"));
         var screen = run.Play(GameRun.Login + OpenProfile + "click ProfileScreen/UpdateProfile\nwait 2\nshow\ntype UpdateProfile/NameField Rahul K\n"
-            + "type UpdateProfile/CityField Pune\nselect UpdateProfile/GenderField 1\nselect UpdateProfile/Dropdown 13\nclick UpdateProfile/UpdateButton\nwait 2\nshow\n");
+            + "type UpdateProfile/CityField Pune\nselect UpdateProfile/GenderField 2\nselect UpdateProfile/Dropdown 13\nclick UpdateProfile/UpdateButton\nwait 2\nshow\n"
+            + "click UpdateProfile/Back\nclick ProfileScreen/UpdateProfile\nwait 2\ntype UpdateProfile/CityField Mumbai\nclick UpdateProfile/UpdateButton\nwait 2\n");
         Assert.Contains("NameField [input \"Rahul Verma\"]", screen);
-        Assert.Contains("GenderField [dropdown \"Male\"]\n    AddressField [input \"12 Park Street\"]\n    CityField [input \"New Delhi\"]", screen);
-        Assert.Matches("updatePersonalDetails 200 .*\"name\":\"Rahul K\".*\"city\":\"Pune\",\"state\":\"Maharashtra\".*\"gender\":\"Female\"", run.Log);
+        Assert.Contains("GenderField [dropdown \"Female\"]\n    AddressField [input \"12 Park Street\"]\n    CityField [input \"New Delhi\"]\n    Dropdown [dropdown \"Delhi\"]", screen);
+        Assert.Matches("updatePersonalDetails 200 .*\"name\":\"Rahul K\".*\"city\":\"Pune\",\"state\":\"Maharashtra\".*\"gender\":\"Other\"", run.Log);
+        Assert.Contains("updatePersonalDetails 200 {\"user_id\":25,\"language\":\"en\",\"name\":\"Rahul Verma\",\"email\":\"rahul@mail.example\",\"date_of_birth\":\"1995-04-12\","
+            + "\"mobile\":\"9876543210\",\"address\":\"12 Park Street\",\"city\":\"Mumbai\",\"state\":\"Delhi\",\"country\":\"India\",\"pincode\":\"110001\",\"gender\":\"Female\"", run.Log);
         Assert.Contains("Message \"Profile updated successfully.\"", screen);
 
         screen = run.Play("wait 5\nclick LanguageSelectionScreen/NextButton\nwait 1\nclick HomeScreen/Footer/Menu\nshow\n");

@@ -24,7 +24,9 @@ public class StartTests
     public void LanguageTogglesStoreTheKeyAndNextGoesToLogin()
     {
         using var run = new GameRun();
-        var screen = run.Play("wait 5\ntoggle LanguageSelectionScreen/Hindi on\nclick LanguageSelectionScreen/NextButton\nshow\n");
+        var screen = run.Play("wait 5\ntoggle LanguageSelectionScreen/English on\ntoggle LanguageSelectionScreen/Hindi on\nshow\n"
+            + "click LanguageSelectionScreen/NextButton\nshow\n");
+        Assert.Contains("English [off] \"English\"\n    Hindi [on] \"Hindi\"", screen);
         Assert.Contains("\"Language Key\": \"Hindi\"", File.ReadAllText(Path.Combine(run.PhoneDir, "PlayerPrefs.json")));
         Assert.Contains("LoginScreen \"Login with your phone number\"\n    PhoneNumber [input \"\"]", screen);
     }

@@ -68,11 +68,16 @@ public class TournamentTests
     public void TournamentGameAsksTheQuestionsInHindiMarksTheAnswersAndShowsTheResult()
     {
         using var run = new GameRun();
-        run.Reply("TournamentRooms.json", Rooms(0, 3));
-        // Each question is answered with its first option (right, wrong, wrong) as soon as it shows.
+        run.Reply("TournamentRooms.json", Rooms(0, 5));
+        // The first and third questions are answered with their first option (right, wrong) as soon as they show; the second
+        // one's time runs out (questions show at about 0, 9 and 18 s).
+        const string answer = "click TournamentGamePlayScreen/OptionsContainer/AnsButton(Clone)\nshow\nwait 0.5\n";
         var screen = run.Play(GameRun.Login.Replace("English", "Hindi") + Entry + "click TournamentLeaderBoard/PlayButton\nwait 1\nclick PaymentConfirmationScreen/PlayButton\n"
-            + string.Concat(Enumerable.Repeat("click TournamentGamePlayScreen/OptionsContainer/AnsButton(Clone)\nshow\nwait 0.5\n", 40))
+            + string.Concat(Enumerable.Repeat(answer, 8)) + string.Concat(Enumerable.Repeat("show\nwait 0.5\n", 32)) + string.Concat(Enumerable.Repeat(answer, 12))
             + "wait 1\nshow\nclick TournamentResultScreen/TorunamentReplayButton\nshow\n");
+        var second = screen.Split("Canvas\n").Where(s => s.Contains("QuetionCounter \"2/3\"")).ToArray();
+        Assert.Contains(second, s => s.Contains("<question_right_btn>"));
+        Assert.DoesNotContain(second, s => s.Contains("<question_wrong_btn>") || s.Contains("<question_lock_btn>"));
         Assert.Contains("Quetion \"Hkkjr dh", screen);
         Assert.DoesNotContain("What is the capital", screen);
         Assert.Contains("QuetionCounter \"3/3\"\n    Timer \"2\"", screen);
