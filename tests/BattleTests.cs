@@ -6,7 +6,6 @@ using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
-using System.Threading.Tasks;
 using Xunit;
 
 // Job 12: two players over the Photon relay find each other for the same battle, swap profiles, play every
@@ -17,7 +16,7 @@ public class BattleTests
     static string Q(int first) => $"{{\"question\":\"Q\",\"options\":[{{\"options\":\"A\",\"correct_answer\":{first}}},{{\"options\":\"B\",\"correct_answer\":{1 - first}}}]}}";
 
     [Fact]
-    public async Task TwoPlayersPlayABattleAndSeeTheSameResult()
+    public void TwoPlayersPlayABattleAndSeeTheSameResult()
     {
         using GameRun run1 = new GameRun(), run2 = new GameRun();
         foreach (var run in new[] { run1, run2 }) run.Reply("BattleQuestion.json", $"{{\"response\":{{\"status\":true,\"data\":{{\"english_data\":[{Q(1)},{Q(0)},{Q(1)}]}}}}}}");
