@@ -11,16 +11,17 @@ public class AddCashTests
         using var run = new GameRun();
         run.Reply("applyCouponCode.json", "{\"response\":{\"status\":false,\"message\":\"Invalid coupon code.\"}}");
         var player = run.Start(GameRun.Login + "click HomeScreen/AddMoney\nwait 1\nclick AddCashScreen/Rs50Button\nshow\n"
-            + "click AddCashScreen/Rs100Button\nshow\ntype AddCashScreen/EnterCouponCode BAD\nclick AddCashScreen/ApplyCode\nwait 1\nshow\n"
-            + "click AddCashScreen/AddCashButton\nwait 2\nclick AddCashScreen/Rs500Button\ntype AddCashScreen/EnterCouponCode SAVE10\n"
-            + "click AddCashScreen/ApplyCode\nwait 1\nshow\nwait 2\nclick AddCashScreen/AddCashButton\nwait 2\nshow\n");
+            + "click AddCashScreen/Rs100Button\nshow\ntype AddCashScreen/EnterCouponCode BAD\nclick AddCashScreen/ApplyCode\nshow until Invalid coupon code.\n"
+            + "click AddCashScreen/AddCashButton\nwait 2\n", more: true);
         const string status = "statusText \"Coupon applied: Rs.10 off.\"";
         var shown = "";
-        for (string line; !shown.Contains("Invalid coupon code.") && (line = player.StandardOutput.ReadLine()) != null;) shown += line + "\n";
+        for (string line; !shown.Contains("Invalid coupon code.") && (line = player.Output.ReadLine()) != null;) shown += line + "\n";
         run.Reply("applyCouponCode.json", File.ReadAllText(Path.Combine(GameRun.Root, "stubs/Backend/data/applyCouponCode.json")));
-        for (string line; !shown.Contains(status) && (line = player.StandardOutput.ReadLine()) != null;) shown += line + "\n";
+        player.Send("click AddCashScreen/Rs500Button\ntype AddCashScreen/EnterCouponCode SAVE10\nclick AddCashScreen/ApplyCode\nshow until " + status + "\n", false);
+        for (string line; !shown.Contains(status) && (line = player.Output.ReadLine()) != null;) shown += line + "\n";
         run.Reply("profile.json", File.ReadAllText(Path.Combine(run.DataDir, "profile.json")).Replace("50.456", "150"));
-        var shows = (shown + player.StandardOutput.ReadToEnd()).Split("Canvas\n");
+        player.Send("click AddCashScreen/AddCashButton\nshow until CurrentBalanceAmount \"180.5\"\n");
+        var shows = (shown + player.Output.ReadToEnd()).Split("Canvas\n");
         Assert.Contains("CurrentBalanceAmount \"80.956\"\n    AmountToAdd [input \"50\"]", shows[1]);
         Assert.Contains("AmountToAdd [input \"100\"]", shows[2]);
         Assert.Contains("statusText \"Invalid coupon code.\"", shows[3]);

@@ -28,23 +28,25 @@ public class BattleTests
         int rooms = 0;
         relay.OutputDataReceived += (s, e) => { if (e.Data?.Contains(" created by ") == true) Interlocked.Increment(ref rooms); };
         relay.BeginOutputReadLine();
-        const string battle = "toggle HomeScreen/BattleTab on\nwait 1\nclick HomeScreen/Content/BattleCard(Clone)\nwait 1\n"
-            + "click BattleLeaderboard/PlayButton\nwait 1\nclick PaymentConfirmationScreen/PlayButton\n";
+        const string battle = "toggle HomeScreen/BattleTab on\nuntil HomeScreen/Content/BattleCard(Clone)\nclick HomeScreen/Content/BattleCard(Clone)\nwait 1\n"
+            + "click BattleLeaderboard/PlayButton\nuntil PaymentConfirmationScreen\nclick PaymentConfirmationScreen/PlayButton\n";
         const string answer = "click GamePlayScreen/OptionsContainer/AnsButton(Clone)\nwait 0.5\nshow\n";
+        // Rahul answers within half a second of each question; Priya 2 s after she sees it, so that he is the faster.
+        string priyaAnswers = string.Concat(Enumerable.Range(1, 3).Select(i => $"shows until QuetionCounter \"{i}/3\"\nwait 2\n{answer}"))
+            + "shows until StartingBattleText\n";
         var players = new List<Process> { relay };
         try
         {
             // Rahul searches on when the result's countdown ends; Priya cancels it and stays connected.
-            var rahul = run1.Start(GameRun.Login + battle + Repeat(answer, 300), "127.0.0.1:" + port);
-            var priya = run2.Start(GameRun.Login + battle + Repeat(answer + "click ResultScreen/Cancle\n", 100), "127.0.0.1:" + port, true);
-            players.AddRange(new[] { rahul, priya });
+            var rahul = run1.Start(GameRun.Login + battle + Repeat(answer, 600), "127.0.0.1:" + port);
+            var priya = run2.Start(GameRun.Login + battle + priyaAnswers + "click ResultScreen/Cancle\n", "127.0.0.1:" + port, true);
+            players.AddRange(new[] { rahul.Process, priya.Process });
             var output = new[] { rahul, priya }.Select(Output).ToArray();
             string[][] Shown() => output.Select(o => { lock (o) return Battles(o.ToString()); }).ToArray();
             // Once Rahul waits in a room of his own, Priya starts the next battle and joins it at once.
-            Assert.True(SpinWait.SpinUntil(() => rooms == 2 && Shown().All(b => b.Length == 1), 120000));
-            priya.StandardInput.Write(battle + Repeat(answer, 100));
-            priya.StandardInput.Close();
-            Assert.True(SpinWait.SpinUntil(() => Shown().All(b => b.Length == 2), 120000));
+            Assert.True(SpinWait.SpinUntil(() => rooms == 2 && Shown().All(b => b.Length == 1), 300000));
+            priya.Send(battle + priyaAnswers, false);
+            Assert.True(SpinWait.SpinUntil(() => Shown().All(b => b.Length == 2), 300000));
             var battles = Shown();
             Assert.Contains("Playername2 \"Priya Singh\"", battles[0][0]);
             Assert.Contains("Playername2 \"Rahul Sharma\"", battles[1][0]);
@@ -78,11 +80,10 @@ public class BattleTests
     static int Score(string[] result, string name) => int.Parse(result[Array.IndexOf(result, name) + 1]);
 
     // What the player prints, as it prints it.
-    static StringBuilder Output(Process player)
+    static StringBuilder Output(PlayerProcess player)
     {
         var text = new StringBuilder();
-        player.OutputDataReceived += (s, e) => { lock (text) text.AppendLine(e.Data); };
-        player.BeginOutputReadLine();
+        new Thread(() => { for (string line; (line = player.Output.ReadLine()) != null;) lock (text) text.AppendLine(line); }) { IsBackground = true }.Start();
         return text;
     }
 

@@ -10,7 +10,7 @@ public class HomeTests
     {
         static string Open(string button, string screen) => $"click HomeScreen/{button}\nwait 1\nshow\nclick {screen}/Back\n";
         using var run = new GameRun();
-        var shows = run.Play(GameRun.Login + "show\ntoggle HomeScreen/BattleTab on\nwait 1\nshow\n" + Open("NotificationBg", "NotificationScreen")
+        var shows = run.Play(GameRun.Login + "show\ntoggle HomeScreen/BattleTab on\nuntil HomeScreen/Content/BattleCard(Clone)\nshow\n" + Open("NotificationBg", "NotificationScreen")
             + Open("PlayerPic", "ProfileScreen") + Open("AddMoney", "AddCashScreen") + Open("MyQuiz", "MyQuizScreen")
             + Open("LeaderBoard", "Leaderboard") + Open("Share", "Refer&EarnScreen") + "click HomeScreen/Menu\nwait 1\nshow\n").Split("Canvas\n");
         Assert.Contains("PlayerPic [button] <picture 8x8>\n    MoneyText \"80.956\"", shows[1]);
@@ -33,12 +33,12 @@ public class HomeTests
         var apk = Path.Combine(run.DataDir, "quizgame.apk");
         var package = File.ReadAllBytes(apk);
         File.Delete(apk);
-        var screen = run.Play(GameRun.Login + "show\nclick UpdateScreen/Retry\nwait 1\n");
+        var screen = run.Play(GameRun.Login + "until ErrorPage\nshow\nclick UpdateScreen/Retry\nuntil ErrorPage\n");
         Assert.Contains("ErrorPage\n        ErrorMessage \"Failed to download Update\"\n        Retry [button]\n          Text \"RETRY\"", screen);
         Assert.Equal(2, Regex.Matches(run.Log, "GET /build/quizgame.apk 404").Count);
 
         File.WriteAllBytes(apk, package);
-        screen = run.Play("wait 5\nclick LanguageSelectionScreen/NextButton\nwait 2\nshow\n");
+        screen = run.Play("until LanguageSelectionScreen/NextButton\nclick LanguageSelectionScreen/NextButton\nshows until currentActivity.startActivity\nshow\n");
         Assert.Contains("UpdateScreen \"Updating the app\"\n      DownloadPage\n        Circle\n        Progress [slider", screen);
         Assert.Contains("AndroidJava android.content.Intent.setDataAndType(getUriForFile, \"application/vnd.android.package-archive\")", screen);
         Assert.Contains("AndroidJava currentActivity.startActivity(android.content.Intent)", screen);

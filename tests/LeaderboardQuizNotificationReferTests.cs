@@ -8,7 +8,7 @@ public class LeaderboardQuizNotificationReferTests
     public void GlobalLeaderboardShowsPodiumAndCards()
     {
         using var run = new GameRun();
-        var screen = run.Play(GameRun.Login + "click HomeScreen/Footer/LeaderBoard\nwait 1\nshow\nclick Leaderboard/Menu\nclick MenuScreen/AboutUS\n"
+        var screen = run.Play(GameRun.Login + "click HomeScreen/Footer/LeaderBoard\nuntil Leaderboard/RankCard(Clone)\nwait 1\nshow\nclick Leaderboard/Menu\nclick MenuScreen/AboutUS\n"
             + "click MenuScreen/Back\nclick Leaderboard/MyQuiz\nshow\n");
         Assert.Single(Regex.Matches(screen, "WebView "));
         Assert.StartsWith("  MyQuizScreen", screen.Split("Canvas\n")[^1]);
@@ -23,7 +23,7 @@ public class LeaderboardQuizNotificationReferTests
     public void MyQuizShowsACardPerQuiz()
     {
         using var run = new GameRun();
-        var screen = run.Play(GameRun.Login + "click HomeScreen/Footer/MyQuiz\nwait 1\nshow\nclick MyQuizScreen/Share\nshow\n");
+        var screen = run.Play(GameRun.Login + "click HomeScreen/Footer/MyQuiz\nuntil MyQuizScreen/MyquizCard(Clone)\nshow\nclick MyQuizScreen/Share\nshow\n");
         Assert.StartsWith("  Refer&EarnScreen", screen.Split("Canvas\n")[^1]);
         Assert.Contains("MyquizCard(Clone)\n        Kind \"Tournament\"\n        Name \"Daily GK Tournament\"\n        Date \"2024-01-01 18:30\"\n"
             + "        Type \"Tournament\"\n        Won \"Won Rs.50\"\n        Rank \"Rank #3\"\n      MyquizCard(Clone)\n        Kind \"Battle\"\n"
@@ -35,9 +35,9 @@ public class LeaderboardQuizNotificationReferTests
     public void NotificationsInEnglishThenHindiThroughKrutiDev()
     {
         using var run = new GameRun();
-        var shows = run.Play(GameRun.Login + "click HomeScreen/NotificationBg\nwait 1\nshow\nclick NotificationScreen/Back\nclick HomeScreen/Footer/Menu\n"
+        var shows = run.Play(GameRun.Login + "click HomeScreen/NotificationBg\nuntil NotificationScreen/NotificationCard(Clone)\nshow\nclick NotificationScreen/Back\nclick HomeScreen/Footer/Menu\n"
             + "click MenuScreen/LanguageChange\nclick LanguageSelectionScreen/Hindi\nclick LanguageSelectionScreen/NextButton\nwait 1\n"
-            + "click HomeScreen/NotificationBg\nwait 1\nshow\n").Split("Canvas\n");
+            + "click HomeScreen/NotificationBg\nuntil NotificationScreen/NotificationCard(Clone)\nshow\n").Split("Canvas\n");
         Assert.Contains("Title \"Welcome\"\n        Text \"Your account is ready. Play your first quiz!\"\n        Date \"2024-01-01\"\n"
             + "        Time \"10:00\"\n      NotificationCard(Clone)\n        Title \"You won Rs.50\"", shows[1]);
         Assert.Contains("Title \"Lokxr gS\"\n        Text \"vkidk [kkrk rS;kj gSA\"\n        Date \"2024-01-01\"", shows[2]);

@@ -15,7 +15,7 @@ public class LoginTests
         Assert.Contains("Login 200 {\"user_name\":\"9876543210\",\"language\":\"en\"}", run.Log);
 
         using var refused = new GameRun("refused");
-        var screen = refused.Play(ToOtp + "show\n");
+        var screen = refused.Play(ToOtp.Replace("until OTPScreen", "until GenricDialogue") + "show\n");
         Assert.Contains("GenricDialogue\n    Message \"Invalid Mobile Number Or User Not Registered.\"", screen);
         Assert.DoesNotContain("OTPScreen", screen);
     }
@@ -23,18 +23,18 @@ public class LoginTests
     [Fact]
     public void SignUpOpensTheOtpScreenOrShowsTheRefusalAndSendsNothingForABadMobile()
     {
-        static string SignUp(string mobile) => "type RegistrationScreen/UserName Rahul\ntype RegistrationScreen/Email rahul@mail.example\n"
-            + $"type RegistrationScreen/MobileNumber {mobile}\ntype RegistrationScreen/PromoCode FRIEND10\nclick RegistrationScreen/RegisterButton\nwait 1\nshow\n";
+        static string SignUp(string mobile, string until) => "type RegistrationScreen/UserName Rahul\ntype RegistrationScreen/Email rahul@mail.example\n"
+            + $"type RegistrationScreen/MobileNumber {mobile}\ntype RegistrationScreen/PromoCode FRIEND10\nclick RegistrationScreen/RegisterButton\n{until}\nshow\n";
         var register = Start + "click LoginScreen/RegisterButton\n";
         using var run = new GameRun();
-        var shows = run.Play(register + SignUp("98765x") + SignUp("9876543210")).Split("Canvas\n");
+        var shows = run.Play(register + SignUp("98765x", "wait 1") + SignUp("9876543210", "until OTPScreen")).Split("Canvas\n");
         Assert.Contains("RegistrationScreen \"Register\"", shows[1]);
         Assert.Contains("OTPScreen \"Enter the OTP sent to\"\n    PhoneNumber \"+91 9876543210\"", shows[2]);
         Assert.Single(Regex.Matches(run.Log, "SignUp"));
         Assert.Contains("SignUp 200 {\"username\":\"Rahul\",\"email\":\"rahul@mail.example\",\"password\":\"\",\"mobile_number\":9876543210,\"invite_code\":\"FRIEND10\"", run.Log);
 
         using var refused = new GameRun("refused");
-        var screen = refused.Play(register + SignUp("9876543210"));
+        var screen = refused.Play(register + SignUp("9876543210", "until GenricDialogue"));
         Assert.Contains("GenricDialogue\n    Message \"Mobile number already registered.\"", screen);
         Assert.DoesNotContain("OTPScreen", screen);
     }
@@ -45,7 +45,7 @@ public class LoginTests
     {
         using var run = new GameRun();
         var shows = run.Play(ToOtp + "click OTPScreen/Submit\nshow\nclick GenricDialogue/Hide\ntype OTPScreen/OTP 1111\nclick OTPScreen/Submit\nshow\n"
-            + "click GenricDialogue/Hide\nsms 1234 is your OTP\nclick OTPScreen/ResendOTP\nshow\nwait 30\nclick OTPScreen/ResendOTP\nclick OTPScreen/Submit\nwait 2\nshow\n").Split("Canvas\n");
+            + "click GenricDialogue/Hide\nsms 1234 is your OTP\nclick OTPScreen/ResendOTP\nshow\nwait 33\nclick OTPScreen/ResendOTP\nclick OTPScreen/Submit\n" + GameRun.Home + "show\n").Split("Canvas\n");
         Assert.Contains("GenricDialogue\n    Message \"Please enter the OTP\"", shows[1]);
         Assert.Contains("GenricDialogue\n    Message \"Wrong OTP entered.\"", shows[2]);
         Assert.DoesNotContain("verifyOtp", run.Log.Split("resendOtp")[0]);
@@ -65,8 +65,8 @@ public class LoginTests
         string saved = Path.Combine(run.PhoneDir, "LoginData"), prefs = Path.Combine(run.PhoneDir, "PlayerPrefs.json");
         Assert.True(File.Exists(saved) && File.Exists(prefs));
         int before = run.Log.Length;
-        var shows = run.Play("wait 5\nclick LanguageSelectionScreen/NextButton\nwait 2\nshow\nclick HomeScreen/Menu\nclick MenuScreen/SignOutButton\nshow\n"
-            + "wait 5\nclick LanguageSelectionScreen/NextButton\nshow\n").Split("Canvas\n");
+        var shows = run.Play(GameRun.Relaunch + "show\nclick HomeScreen/Menu\nclick MenuScreen/SignOutButton\nshow\n"
+            + "until LanguageSelectionScreen/NextButton\nclick LanguageSelectionScreen/NextButton\nshow\n").Split("Canvas\n");
         Assert.DoesNotContain("/Login ", run.Log.Substring(before));
         Assert.Contains("HomeScreen\n    PlayerPic [button] <picture 8x8>\n    MoneyText \"80.956\"", shows[1]);
         Assert.Contains("SplashScreen", shows[2]);

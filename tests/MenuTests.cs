@@ -13,8 +13,8 @@ public class MenuTests
         var screen = run.Play(GameRun.Login + "click HomeScreen/Footer/Menu\nshow\nclick MenuScreen/AboutUS\nclick MenuScreen/Refund\n"
             + "click MenuScreen/Legality\nclick MenuScreen/Gethelp\nclick MenuScreen/T&C\nclick MenuScreen/Privacy\nclick MenuScreen/Rules\nwait 0.5\n"
             + "click MenuScreen/Settings\nclick SettingsScreen/SoundButton\nclick SettingsScreen/VibrationButton\nshow\nclick SettingsScreen/Back\n"
-            + "click HomeScreen/Footer/Menu\nclick MenuScreen/LanguageChange\ntoggle LanguageSelectionScreen/Hindi on\nclick LanguageSelectionScreen/NextButton\nwait 1\n"
-            + "click HomeScreen/Content/TournamentCard(Clone)/EntryFreeBtn\nwait 1\nclick TournamentLeaderBoard/PlayButton\nwait 1\n"
+            + "click HomeScreen/Footer/Menu\nclick MenuScreen/LanguageChange\ntoggle LanguageSelectionScreen/Hindi on\nclick LanguageSelectionScreen/NextButton\n" + GameRun.Home
+            + "click HomeScreen/Content/TournamentCard(Clone)/EntryFreeBtn\nwait 1\nclick TournamentLeaderBoard/PlayButton\nuntil PaymentConfirmationScreen\n"
             + "click PaymentConfirmationScreen/PlayButton\nwait 1\nshow\n");
         Assert.Contains("PlayerName \"Rahul Sharma\"\n    Mobile \"9876543210\"", screen);
         Assert.Contains("Version \"Version 1.5\"", screen);
@@ -26,8 +26,8 @@ public class MenuTests
         Assert.Single(Regex.Matches(run.Log, "TournamentLeaderboard 200"));
         Assert.Contains("\"Hindi\"", File.ReadAllText(Path.Combine(run.PhoneDir, "PlayerPrefs.json")));
 
-        screen = run.Play("wait 5\nclick LanguageSelectionScreen/NextButton\nwait 1\nclick HomeScreen/Footer/Menu\n"
-            + "click MenuScreen/Settings\nshow\nclick SettingsScreen/Back\nclick HomeScreen/Footer/Menu\nclick MenuScreen/SignOutButton\nwait 5\nshow\n");
+        screen = run.Play(GameRun.Relaunch + "click HomeScreen/Footer/Menu\n"
+            + "click MenuScreen/Settings\nshow\nclick SettingsScreen/Back\nclick HomeScreen/Footer/Menu\nclick MenuScreen/SignOutButton\nuntil LanguageSelectionScreen/NextButton\nshow\n");
         Assert.Contains("SoundText \"OFF\"", screen);
         Assert.Contains("VibrationText \"OFF\"", screen);
         Assert.StartsWith("  LanguageSelectionScreen", screen.Split("Canvas\n")[^1]);

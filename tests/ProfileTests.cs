@@ -13,7 +13,7 @@ public class ProfileTests
         using var run = new GameRun();
         var picture = Path.Combine(run.DataDir, "wide.png");
         using (var png = File.Create(picture)) new ImageWriter().WritePng(new byte[600 * 300 * 3], 600, 300, ColorComponents.RedGreenBlue, png);
-        var screen = run.Play(GameRun.Login + OpenProfile + "pick " + picture + "\nclick ProfileScreen/Camera\nwait 1\nshow\n"
+        var screen = run.Play(GameRun.Login + OpenProfile + "pick " + picture + "\nclick ProfileScreen/Camera\nwait 1\nshow until TotalBalance \"50.46\"\n"
             + "click ProfileScreen/UpdateProfile\nshow\nclick UpdateProfile/Back\nclick ProfileScreen/Transaction\nshow\nclick TransactionScreen/Back\n"
             + "click ProfileScreen/DepositButton\nshow\nclick AddCashScreen/Back\n" + OpenProfile + "click ProfileScreen/Shareandearn\nshow\n"
             + "click Refer&EarnScreen/Back\n" + OpenProfile + "click ProfileScreen/Withdraw\nshow\n");
@@ -30,9 +30,9 @@ public class ProfileTests
     {
         using var run = new GameRun();
         run.Reply("personal_details.json", File.ReadAllText(Path.Combine(run.DataDir, "personal_details.json")).Replace("Rahul Sharma", "Rahul Verma").Replace("Male", "Female"));
-        var screen = run.Play(GameRun.Login + OpenProfile + "click ProfileScreen/UpdateProfile\nwait 2\nshow\ntype UpdateProfile/NameField Rahul K\n"
-            + "type UpdateProfile/CityField Pune\nselect UpdateProfile/GenderField 2\nselect UpdateProfile/Dropdown 13\nclick UpdateProfile/UpdateButton\nwait 2\nshow\n"
-            + "click UpdateProfile/Back\nclick ProfileScreen/UpdateProfile\nwait 2\ntype UpdateProfile/CityField Mumbai\nclick UpdateProfile/UpdateButton\nwait 2\n");
+        var screen = run.Play(GameRun.Login + OpenProfile + "click ProfileScreen/UpdateProfile\nshow until NameField [input \"Rahul Verma\"]\ntype UpdateProfile/NameField Rahul K\n"
+            + "type UpdateProfile/CityField Pune\nselect UpdateProfile/GenderField 2\nselect UpdateProfile/Dropdown 13\nclick UpdateProfile/UpdateButton\nshow until Profile updated successfully.\n"
+            + "click UpdateProfile/Back\nclick ProfileScreen/UpdateProfile\nshow until NameField [input \"Rahul Verma\"]\ntype UpdateProfile/CityField Mumbai\nclick UpdateProfile/UpdateButton\nwait 2\n");
         Assert.Contains("NameField [input \"Rahul Verma\"]", screen);
         Assert.Contains("GenderField [dropdown \"Female\"]\n    AddressField [input \"12 Park Street\"]\n    CityField [input \"New Delhi\"]\n    Dropdown [dropdown \"Delhi\"]", screen);
         Assert.Matches("updatePersonalDetails 200 .*\"name\":\"Rahul K\".*\"city\":\"Pune\",\"state\":\"Maharashtra\".*\"gender\":\"Other\"", run.Log);
@@ -40,7 +40,7 @@ public class ProfileTests
             + "\"mobile\":\"9876543210\",\"address\":\"12 Park Street\",\"city\":\"Mumbai\",\"state\":\"Delhi\",\"country\":\"India\",\"pincode\":\"110001\",\"gender\":\"Female\"", run.Log);
         Assert.Contains("Message \"Profile updated successfully.\"", screen);
 
-        screen = run.Play("wait 5\nclick LanguageSelectionScreen/NextButton\nwait 1\nclick HomeScreen/Footer/Menu\nshow\n");
+        screen = run.Play(GameRun.Relaunch + "click HomeScreen/Footer/Menu\nshow\n");
         Assert.Contains("PlayerName \"Rahul Verma\"", screen);
     }
 
@@ -48,7 +48,7 @@ public class ProfileTests
     public void TransactionsShowGreenCreditsAndRedDebits()
     {
         using var run = new GameRun();
-        var screen = run.Play(GameRun.Login + OpenProfile + "click ProfileScreen/Transaction\nwait 1\nshow\n");
+        var screen = run.Play(GameRun.Login + OpenProfile + "click ProfileScreen/Transaction\nuntil TransactionScreen/Transaction(Clone)\nshow\n");
         Assert.Contains("Credited \"Credited\" green\n        Amount \"+50\" green\n        Type \"Winning\" green\n        TxnId \"TXN1002\"", screen);
         Assert.Contains("Debited \"Debited\"\n        Amount \"-10\" red\n        Type \"Entry Fee\" red\n        TxnId \"TXN1001\"", screen);
         Assert.Contains("Amount \"+100\" green", screen);

@@ -8,13 +8,13 @@ public class StartTests
     public void SplashThenVersionCheckThenLanguageSelectionOrOldVersion()
     {
         using var run = new GameRun();
-        var screen = run.Play("show\nwait 5\nshow\n");
+        var screen = run.Play("show\nuntil LanguageSelectionScreen/NextButton\nshow\n");
         Assert.Contains("SplashScreen", screen.Split("LanguageSelectionScreen")[0]);
         Assert.Contains("NextButton", screen);
         Assert.Contains("getUpdatedVersion", run.Log);
 
         using var newer = new GameRun("new-version");
-        screen = newer.Play("wait 5\nshow\nclick VersionCheckScreen/DownloadButton\n");
+        screen = newer.Play("until OldVersion\nshow\nclick VersionCheckScreen/DownloadButton\n");
         Assert.Contains("OldVersion \"A new version is available.\"\n      DownloadButton [button]", screen);
         Assert.DoesNotContain("LanguageSelectionScreen", screen);
         Assert.Contains("OpenURL https://quiz.example/", screen);
@@ -24,7 +24,7 @@ public class StartTests
     public void LanguageTogglesStoreTheKeyAndNextGoesToLogin()
     {
         using var run = new GameRun();
-        var screen = run.Play("wait 5\ntoggle LanguageSelectionScreen/English on\ntoggle LanguageSelectionScreen/Hindi on\nshow\n"
+        var screen = run.Play("until LanguageSelectionScreen/NextButton\ntoggle LanguageSelectionScreen/English on\ntoggle LanguageSelectionScreen/Hindi on\nshow\n"
             + "click LanguageSelectionScreen/NextButton\nshow\n");
         Assert.Contains("English [off] \"English\"\n    Hindi [on] \"Hindi\"", screen);
         Assert.Contains("\"Language Key\": \"Hindi\"", File.ReadAllText(Path.Combine(run.PhoneDir, "PlayerPrefs.json")));

@@ -8,7 +8,6 @@ using Xunit;
 public class TournamentTests
 {
     const string Entry = "click HomeScreen/Content/TournamentCard(Clone)/EntryFreeBtn\nwait 1\n";
-    const string Restart = "wait 5\nclick LanguageSelectionScreen/NextButton\nwait 2\n";
 
     // The sample tournaments with the one at `first` moved to the top of the list, and its timer.
     static string Rooms(int first, int timer = 10)
@@ -30,7 +29,7 @@ public class TournamentTests
         Assert.Contains("GenricDialogue\n    Message \"Tournament is yet to start\"", run.Play(GameRun.Login + Entry + "show\n"));
 
         run.Reply("TournamentRooms.json", Rooms(1));
-        var shows = run.Play(Restart + Entry + "show\nclick GenricDialogue/Hide\nclick HomeScreen/Content/TournamentCard(Clone)/PrizeList\nwait 1\nshow\n"
+        var shows = run.Play(GameRun.Relaunch + Entry + "show\nclick GenricDialogue/Hide\nclick HomeScreen/Content/TournamentCard(Clone)/PrizeList\nuntil TournamentLeaderBoard/ResultCard(Clone)\nshow\n"
             + "toggle TournamentLeaderBoard/leaderboardTab on\nshow\n").Split("Canvas\n");
         Assert.Contains("GenricDialogue\n    Message \"You have no more chances left to play\"", shows[1]);
         Assert.Contains("TournamentCard [button]\n      CardImage <picture 8x8>\n      Name \"Sports Special\"", shows[2]);
@@ -44,9 +43,9 @@ public class TournamentTests
     public void PlayChecksTheWalletThenJoinsAndStartsOrAsksForCash()
     {
         using var run = new GameRun();
-        var shows = run.Play(GameRun.Login + "toggle HomeScreen/BattleTab on\nwait 1\nclick HomeScreen/Content/BattleCard(Clone)\nwait 1\nclick BattleLeaderboard/PlayButton\n"
-            + "wait 1\nshow\nclick PaymentConfirmationScreen/PlayButton\nwait 1\nshow\nclick PlayerSearchScreen/Cancle\nwait 1\n" + Entry
-            + "click TournamentLeaderBoard/PlayButton\nwait 1\nshow\nclick PaymentConfirmationScreen/PlayButton\nwait 1\nshow\n").Split("Canvas\n");
+        var shows = run.Play(GameRun.Login + "toggle HomeScreen/BattleTab on\nuntil HomeScreen/Content/BattleCard(Clone)\nclick HomeScreen/Content/BattleCard(Clone)\nwait 1\nclick BattleLeaderboard/PlayButton\n"
+            + "until PaymentConfirmationScreen\nshow\nclick PaymentConfirmationScreen/PlayButton\nuntil PlayerSearchScreen\nshow\nclick PlayerSearchScreen/Cancle\n" + GameRun.Home + Entry
+            + "click TournamentLeaderBoard/PlayButton\nuntil PaymentConfirmationScreen\nshow\nclick PaymentConfirmationScreen/PlayButton\nuntil TournamentGamePlayScreen/OptionsContainer/AnsButton(Clone)\nshow\n").Split("Canvas\n");
         Assert.Contains("joinGameWalletAmount 200 {\"user_id\":\"25\",\"battle_id\":\"1\",\"tournament_id\":\"\"}", run.Log);
         Assert.Contains("PaymentConfirmationScreen \"Confirm Payment\"\n    Back [button] \"Back\"\n    EntryFeeAmount \"Rs.0\"\n    ToPayAmount \"Rs.0\"\n    WiiningPlusDepositAmount \"Rs.70.5\"", shows[1]);
         Assert.Contains("JoinBattle 200 {\"user_id\":25,\"battle_id\":1}", run.Log);
@@ -57,7 +56,7 @@ public class TournamentTests
         Assert.Contains("Quetion \"What is the capital of India?\"", shows[4]);
 
         using var poor = new GameRun("insufficient");
-        shows = poor.Play(GameRun.Login + Entry + "click TournamentLeaderBoard/PlayButton\nwait 1\nshow\nclick InsufficientBalanceScreen/AddCashRegister\nshow\n").Split("Canvas\n");
+        shows = poor.Play(GameRun.Login + Entry + "click TournamentLeaderBoard/PlayButton\nuntil InsufficientBalanceScreen\nshow\nclick InsufficientBalanceScreen/AddCashRegister\nshow\n").Split("Canvas\n");
         Assert.Contains("InsufficientBalanceScreen \"Insufficient Balance\"\n    Back [button] \"Back\"\n    EntryFeeAmount \"Rs.10\"\n    ToPayAmount \"Rs.40\"\n    WiiningPlusDepositAmount \"Rs.70.5\"", shows[1]);
         Assert.StartsWith("  AddCashScreen \"Add Cash\"", shows[2]);
         Assert.DoesNotContain("PaymentConfirmationScreen", shows[1]);
@@ -70,11 +69,11 @@ public class TournamentTests
         using var run = new GameRun();
         run.Reply("TournamentRooms.json", Rooms(0, 5));
         // The first and third questions are answered with their first option (right, wrong) as soon as they show; the second
-        // one's time runs out (questions show at about 0, 9 and 18 s).
+        // one's time runs out, watched until the third shows (questions show at about 0, 9 and 18 s).
         const string answer = "click TournamentGamePlayScreen/OptionsContainer/AnsButton(Clone)\nshow\nwait 0.5\n";
-        var screen = run.Play(GameRun.Login.Replace("English", "Hindi") + Entry + "click TournamentLeaderBoard/PlayButton\nwait 1\nclick PaymentConfirmationScreen/PlayButton\n"
-            + string.Concat(Enumerable.Repeat(answer, 8)) + string.Concat(Enumerable.Repeat("show\nwait 0.5\n", 32)) + string.Concat(Enumerable.Repeat(answer, 12))
-            + "wait 1\nshow\nclick TournamentResultScreen/TorunamentReplayButton\nshow\n");
+        var screen = run.Play(GameRun.Login.Replace("English", "Hindi") + Entry + "click TournamentLeaderBoard/PlayButton\nuntil PaymentConfirmationScreen\nclick PaymentConfirmationScreen/PlayButton\n"
+            + "until TournamentGamePlayScreen/OptionsContainer/AnsButton(Clone)\n" + string.Concat(Enumerable.Repeat(answer, 8)) + "shows until QuetionCounter \"3/3\"\n"
+            + string.Concat(Enumerable.Repeat(answer, 12)) + "until TournamentResultScreen/ResultCard(Clone)\nshow\nclick TournamentResultScreen/TorunamentReplayButton\nshow\n");
         var second = screen.Split("Canvas\n").Where(s => s.Contains("QuetionCounter \"2/3\"")).ToArray();
         Assert.Contains(second, s => s.Contains("<question_right_btn>"));
         Assert.DoesNotContain(second, s => s.Contains("<question_wrong_btn>") || s.Contains("<question_lock_btn>"));
@@ -96,7 +95,7 @@ public class TournamentTests
     public void BattleLeaderboardShowsPodiumCardsLastSeenFeeAndClosingTime()
     {
         using var run = new GameRun();
-        var screen = run.Play(GameRun.Login + "toggle HomeScreen/BattleTab on\nwait 2\nclick HomeScreen/Content/BattleCard(Clone)\nwait 2\nshow\n");
+        var screen = run.Play(GameRun.Login + "toggle HomeScreen/BattleTab on\nuntil HomeScreen/Content/BattleCard(Clone)\nclick HomeScreen/Content/BattleCard(Clone)\nuntil BattleLeaderboard/RankCard(Clone)\nwait 2\nshow\n");
         Assert.Contains("BattleLeaderboard 200 {\"battle_id\":\"1\",\"language\":\"en\"}", run.Log);
         Assert.Contains("Rank1\n      BL1Image <picture 8x8>\n      BL1Name \"Priya\"\n      BL1Amount \"Rs.125\"\n      BL1Rank \"1\"\n      BL1LastSeen \"5 minutes ago\"", screen);
         Assert.Contains("BL3Name \"Sneha\"\n      BL3Amount \"Rs.76\"\n      BL3Rank \"3\"\n      BL3LastSeen \"5 minutes ago\"", screen);

@@ -5,23 +5,23 @@ using Xunit;
 // Job 22: withdrawing, from the email, PAN and bank checks to the withdraw request.
 public class WithdrawTests
 {
-    const string Open = GameRun.Login + "click HomeScreen/PlayerPic\nclick ProfileScreen/Withdraw\nwait 1\n";
+    const string Open = GameRun.Login + "click HomeScreen/PlayerPic\nclick ProfileScreen/Withdraw\n";
 
     [Fact]
     public void WithdrawStatusesDriveThePanelsAndEachStepPostsItsForm()
     {
         using GameRun fresh = new(), pan = new("pan-verified"), bank = new("bank-verified");
         var picture = Path.Combine(fresh.DataDir, "avatar.png");
-        var bankPlayer = bank.Start(Open + "type AddWithdrawMoney/amountfield 150\nclick AddWithdrawMoney/WithdrawNowButton\nwait 1\nshow\n");
-        var panPlayer = pan.Start(Open + "show\ntoggle WithdrawMoney/PANTab on\nshow\ntoggle WithdrawMoney/ACCOUNTTab on\n"
+        var bankPlayer = bank.Start(Open + "until AddWithdrawMoney\ntype AddWithdrawMoney/amountfield 150\nclick AddWithdrawMoney/WithdrawNowButton\nshow until Withdraw request submitted.\n");
+        var panPlayer = pan.Start(Open + "until emailverified\nshow\ntoggle WithdrawMoney/PANTab on\nshow\ntoggle WithdrawMoney/ACCOUNTTab on\n"
             + "type WithdrawMoney/AccountField 1234567890\ntype WithdrawMoney/RetypeAccountField 1234567891\ntype WithdrawMoney/ifscField SBIN0001234\n"
             + "type WithdrawMoney/banknameField SBI\nclick WithdrawMoney/submitbuttonbank\nshow\nclick GenricDialogue/Hide\n"
-            + "type WithdrawMoney/RetypeAccountField 1234567890\nclick WithdrawMoney/submitbuttonbank\nwait 1\nshow\n");
-        var screen = fresh.Play(Open + "toggle WithdrawMoney/ACCOUNTTab on\nshow\ntoggle WithdrawMoney/MobileandEmailTab on\n"
-            + "type WithdrawMoney/emailautofield rahul@mail.example\nclick WithdrawMoney/Verify\nwait 1\nshow\nclick WithdrawMoney/Back\n"
-            + "click HomeScreen/PlayerPic\nclick ProfileScreen/Withdraw\nwait 1\nclick WithdrawMoney/RecheckEmail\ntoggle WithdrawMoney/PANTab on\n"
+            + "type WithdrawMoney/RetypeAccountField 1234567890\nclick WithdrawMoney/submitbuttonbank\nuntil accountunderreview\nwait 1\nshow\n");
+        var screen = fresh.Play(Open + "toggle WithdrawMoney/ACCOUNTTab on\nuntil verifybank\nshow\ntoggle WithdrawMoney/MobileandEmailTab on\n"
+            + "type WithdrawMoney/emailautofield rahul@mail.example\nclick WithdrawMoney/Verify\nuntil linksenttoveify\nshow\nclick WithdrawMoney/Back\n"
+            + "click HomeScreen/PlayerPic\nclick ProfileScreen/Withdraw\nwait 1\nclick WithdrawMoney/RecheckEmail\nwait 1\ntoggle WithdrawMoney/PANTab on\n"
             + "click WithdrawMoney/submitbutton\nshow\nclick GenricDialogue/Hide\npick " + picture + "\nclick WithdrawMoney/uploadpanimagebutton\n"
-            + "type WithdrawMoney/NameField RAHUL SHARMA\ntype WithdrawMoney/DOBField 1995-04-12\ntype WithdrawMoney/PanField ABCDE1234F\nshow\nclick WithdrawMoney/submitbutton\nshow\nwait 1\nclick WithdrawMoney/RecheckPAN\nwait 1\n");
+            + "type WithdrawMoney/NameField RAHUL SHARMA\ntype WithdrawMoney/DOBField 1995-04-12\ntype WithdrawMoney/PanField ABCDE1234F\nshow\nclick WithdrawMoney/submitbutton\nshow\nwait 1\nclick WithdrawMoney/RecheckPAN\nuntil pancardtoupload\n");
         Assert.Contains("verifybank \"Verify your email and PAN first\"", screen);
         Assert.Contains("verifyEmail 200 {\"user_id\":25,\"email\":\"rahul@mail.example\"}", fresh.Log);
         Assert.Contains("linksenttoveify \"A verification link was sent to your email.\"", screen);
@@ -31,7 +31,7 @@ public class WithdrawTests
         Assert.Matches("verifyPanDetailnew 200 --.*name=pan_number +ABCDE1234F .*name=image; filename=pancard.jpg", fresh.Log);
         Assert.Equal(4, Regex.Matches(fresh.Log, "withdrawCash").Count);
 
-        screen = panPlayer.StandardOutput.ReadToEnd();
+        screen = panPlayer.Output.ReadToEnd();
         Assert.Contains("emailverified \"Email verified\"\n        email \"rahul@mail.example\"", screen);
         Assert.Contains("panverified \"PAN verified\"", screen);
         Assert.Contains("Message \"Account number is not same !\"", screen);
@@ -40,7 +40,7 @@ public class WithdrawTests
         Assert.Contains("verifyBankDetail 200 {\"user_id\":25,\"account_no\":\"1234567890\",\"ifsc_code\":\"SBIN0001234\",\"bank_name\":\"SBI\"", pan.Log);
         Assert.Equal(2, Regex.Matches(pan.Log, "verifyBankDetail").Count);
 
-        screen = bankPlayer.StandardOutput.ReadToEnd();
+        screen = bankPlayer.Output.ReadToEnd();
         Assert.Contains("banknametext \"State Bank of India\"\n    accountnumbertext \"XXXXXX7890\"\n    winningamount \"20.5\"", screen);
         Assert.Contains("addWithdrawRequest 200 {\"user_id\":25,\"withdraw_amount\":\"150\",\"type\":\"Bank\"}", bank.Log);
         Assert.Contains("Message \"Withdraw request submitted.\"", screen);
