@@ -29,7 +29,7 @@ public class TournamentTests
         Assert.Contains("GenricDialogue\n    Message \"Tournament is yet to start\"", run.Play(GameRun.Login + Entry + "show\n"));
 
         run.Reply("TournamentRooms.json", Rooms(1));
-        var shows = run.Play(GameRun.Relaunch + Entry + "show\nclick GenricDialogue/Hide\nclick HomeScreen/Content/TournamentCard(Clone)/PrizeList\nuntil TournamentLeaderBoard/ResultCard(Clone)\nshow\n"
+        var shows = run.Play(GameRun.Relaunch + Entry + "show\nclick GenricDialogue/Hide\nclick HomeScreen/Content/TournamentCard(Clone)/PrizeList\nuntil TournamentLeaderBoard/ResultCard(Clone)\nwait 1\nshow\n"
             + "toggle TournamentLeaderBoard/leaderboardTab on\nshow\n").Split("Canvas\n");
         Assert.Contains("GenricDialogue\n    Message \"You have no more chances left to play\"", shows[1]);
         Assert.Contains("TournamentCard [button]\n      CardImage <picture 8x8>\n      Name \"Sports Special\"", shows[2]);
