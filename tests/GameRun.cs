@@ -83,8 +83,9 @@ public sealed class GameRun : IDisposable
 
 // A player process whose script is fed by a thread of its own, so that a line can hold the rest until the game is ready:
 // `until PATH` until PATH is among the active objects; `shows until TEXT` shows the screen every half second until
-// TEXT is printed; `show until TEXT` likewise, but hands on only the show at which it has been. What the player prints is
-// read here and handed on through Output, less the probes.
+// TEXT is printed; `show until TEXT` likewise, but hands on only the show at which it has been; `wait until TEXT` hands on
+// no show. A `\n` in TEXT stands for a line break. What the player prints is read here and handed on through Output, less
+// the probes.
 public sealed class PlayerProcess
 {
     // `select PATH ~` changes nothing (`~` is no option) and prints "not found: PATH" only when PATH is missing. No object
@@ -96,13 +97,13 @@ public sealed class PlayerProcess
     readonly BlockingCollection<string> printed = new BlockingCollection<string>(), script = new BlockingCollection<string>();
     readonly SemaphoreSlim probed = new SemaphoreSlim(0);
     volatile string probe, sought;
-    volatile bool missing, found, keepAll, ended;
+    volatile bool missing, found, keepAll, handOn, ended;
 
     public PlayerProcess(Process process)
     {
         Process = process;
         Output = new LineReader(printed);
-        process.ErrorDataReceived += (s, e) => { };
+        process.ErrorDataReceived += (s, e) => found |= sought != null && e.Data != null && e.Data.Contains(sought); // the game's log
         process.BeginErrorReadLine();
         new Thread(Read) { IsBackground = true }.Start();
         new Thread(Feed) { IsBackground = true }.Start();
@@ -126,7 +127,7 @@ public sealed class PlayerProcess
                 if (show != null)
                 {
                     found |= string.Join("\n", show).Contains(sought);
-                    if (found || keepAll) show.ForEach(printed.Add);
+                    if (found && handOn || keepAll) show.ForEach(printed.Add);
                 }
                 show = null;
                 probed.Release();
@@ -154,6 +155,7 @@ public sealed class PlayerProcess
                 if (line.StartsWith("until ")) held = Until(line.Substring(6));
                 else if (line.StartsWith("shows until ")) held = ShowUntil(line.Substring(12), true);
                 else if (line.StartsWith("show until ")) held = ShowUntil(line.Substring(11), false);
+                else if (line.StartsWith("wait until ")) held = ShowUntil(line.Substring(11), false, false);
                 else Write(line);
                 if (!held)
                 {
@@ -182,10 +184,10 @@ public sealed class PlayerProcess
         return !missing;
     }
 
-    bool ShowUntil(string text, bool all)
+    bool ShowUntil(string text, bool all, bool hand = true)
     {
         var deadline = DateTime.Now + Patience;
-        (found, keepAll, sought) = (false, all, text);
+        (found, keepAll, handOn, sought) = (false, all, hand, text.Replace("\\n", "\n"));
         while (true)
         {
             Write($"select {Begin} {Marker}\nshow\nselect {Marker} {Marker}");

@@ -10,9 +10,10 @@ public class HomeTests
     {
         static string Open(string button, string screen) => $"click HomeScreen/{button}\nwait 1\nshow\nclick {screen}/Back\n";
         using var run = new GameRun();
-        var shows = run.Play(GameRun.Login + "show\ntoggle HomeScreen/BattleTab on\nuntil HomeScreen/Content/BattleCard(Clone)\nshow\n" + Open("NotificationBg", "NotificationScreen")
+        var shows = run.Play(GameRun.Login + "wait until PlayerPic [button] <picture 8x8>\nshow until AdButton(Clone) <picture 8x8>\\n      AdButton(Clone) <picture 8x8>\n"
+            + "toggle HomeScreen/BattleTab on\nuntil HomeScreen/Content/BattleCard(Clone)\nshow\n" + Open("NotificationBg", "NotificationScreen")
             + Open("PlayerPic", "ProfileScreen") + Open("AddMoney", "AddCashScreen") + Open("MyQuiz", "MyQuizScreen")
-            + Open("LeaderBoard", "Leaderboard") + Open("Share", "Refer&EarnScreen") + "click HomeScreen/Menu\nwait 1\nshow\n").Split("Canvas\n");
+            + Open("LeaderBoard", "Leaderboard") + Open("Share", "Refer&EarnScreen") + "click HomeScreen/Menu\nwait 3\nshow\n").Split("Canvas\n");
         Assert.Contains("PlayerPic [button] <picture 8x8>\n    MoneyText \"80.956\"", shows[1]);
         Assert.Equal(2, Regex.Matches(shows[1], "AdButton\\(Clone\\) <picture 8x8>").Count);
         Assert.Equal(2, Regex.Matches(shows[^1], "AdButton\\(Clone\\)").Count);

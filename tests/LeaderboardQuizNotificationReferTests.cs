@@ -8,7 +8,8 @@ public class LeaderboardQuizNotificationReferTests
     public void GlobalLeaderboardShowsPodiumAndCards()
     {
         using var run = new GameRun();
-        var screen = run.Play(GameRun.Login + "click HomeScreen/Footer/LeaderBoard\nuntil Leaderboard/RankCard(Clone)\nwait 1\nshow\nclick Leaderboard/Menu\nclick MenuScreen/AboutUS\n"
+        var screen = run.Play(GameRun.Login + "click HomeScreen/Footer/LeaderBoard\nuntil Leaderboard/RankCard(Clone)\nwait until GL1Image <picture 8x8>\n"
+            + "wait until GL2Image <picture 8x8>\nshow until GL3Image <picture 8x8>\nclick Leaderboard/Menu\nclick MenuScreen/AboutUS\n"
             + "click MenuScreen/Back\nclick Leaderboard/MyQuiz\nshow\n");
         Assert.Single(Regex.Matches(screen, "WebView "));
         Assert.StartsWith("  MyQuizScreen", screen.Split("Canvas\n")[^1]);

@@ -65,7 +65,7 @@ public class LoginTests
         string saved = Path.Combine(run.PhoneDir, "LoginData"), prefs = Path.Combine(run.PhoneDir, "PlayerPrefs.json");
         Assert.True(File.Exists(saved) && File.Exists(prefs));
         int before = run.Log.Length;
-        var shows = run.Play(GameRun.Relaunch + "show\nclick HomeScreen/Menu\nclick MenuScreen/SignOutButton\nshow\n"
+        var shows = run.Play(GameRun.Relaunch + "show until PlayerPic [button] <picture 8x8>\nclick HomeScreen/Menu\nclick MenuScreen/SignOutButton\nshow\n"
             + "until LanguageSelectionScreen/NextButton\nclick LanguageSelectionScreen/NextButton\nshow\n").Split("Canvas\n");
         Assert.DoesNotContain("/Login ", run.Log.Substring(before));
         Assert.Contains("HomeScreen\n    PlayerPic [button] <picture 8x8>\n    MoneyText \"80.956\"", shows[1]);

@@ -15,7 +15,7 @@ public class MenuTests
             + "click MenuScreen/Settings\nclick SettingsScreen/SoundButton\nclick SettingsScreen/VibrationButton\nshow\nclick SettingsScreen/Back\n"
             + "click HomeScreen/Footer/Menu\nclick MenuScreen/LanguageChange\ntoggle LanguageSelectionScreen/Hindi on\nclick LanguageSelectionScreen/NextButton\n" + GameRun.Home
             + "click HomeScreen/Content/TournamentCard(Clone)/EntryFreeBtn\nwait 1\nclick TournamentLeaderBoard/PlayButton\nuntil PaymentConfirmationScreen\n"
-            + "click PaymentConfirmationScreen/PlayButton\nwait 1\nshow\n");
+            + "click PaymentConfirmationScreen/PlayButton\nuntil TournamentGamePlayScreen\nshow\n");
         Assert.Contains("PlayerName \"Rahul Sharma\"\n    Mobile \"9876543210\"", screen);
         Assert.Contains("Version \"Version 1.5\"", screen);
         foreach (var page in pages) Assert.Contains("WebView https://quiz.example/" + page + ".html\n", screen);

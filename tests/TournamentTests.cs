@@ -95,7 +95,9 @@ public class TournamentTests
     public void BattleLeaderboardShowsPodiumCardsLastSeenFeeAndClosingTime()
     {
         using var run = new GameRun();
-        var screen = run.Play(GameRun.Login + "toggle HomeScreen/BattleTab on\nuntil HomeScreen/Content/BattleCard(Clone)\nclick HomeScreen/Content/BattleCard(Clone)\nuntil BattleLeaderboard/RankCard(Clone)\nwait 2\nshow\n");
+        var screen = run.Play(GameRun.Login + "toggle HomeScreen/BattleTab on\nuntil HomeScreen/Content/BattleCard(Clone)\nclick HomeScreen/Content/BattleCard(Clone)\nuntil BattleLeaderboard/RankCard(Clone)\n"
+            + "wait until BL1Image <picture 8x8>\nwait until BL1LastSeen \"5 minutes ago\"\nwait until BL3LastSeen \"5 minutes ago\"\n"
+            + "show until Picture <picture 8x8>\\n        Name \"Vikram\"\\n        Amount \"Rs.54\"\\n        LastSeen \"5 minutes ago\"\n");
         Assert.Contains("BattleLeaderboard 200 {\"battle_id\":\"1\",\"language\":\"en\"}", run.Log);
         Assert.Contains("Rank1\n      BL1Image <picture 8x8>\n      BL1Name \"Priya\"\n      BL1Amount \"Rs.125\"\n      BL1Rank \"1\"\n      BL1LastSeen \"5 minutes ago\"", screen);
         Assert.Contains("BL3Name \"Sneha\"\n      BL3Amount \"Rs.76\"\n      BL3Rank \"3\"\n      BL3LastSeen \"5 minutes ago\"", screen);

@@ -19,7 +19,8 @@ public class WithdrawTests
             + "type WithdrawMoney/RetypeAccountField 1234567890\nclick WithdrawMoney/submitbuttonbank\nuntil accountunderreview\nwait 1\nshow\n");
         var screen = fresh.Play(Open + "toggle WithdrawMoney/ACCOUNTTab on\nuntil verifybank\nshow\ntoggle WithdrawMoney/MobileandEmailTab on\n"
             + "type WithdrawMoney/emailautofield rahul@mail.example\nclick WithdrawMoney/Verify\nuntil linksenttoveify\nshow\nclick WithdrawMoney/Back\n"
-            + "click HomeScreen/PlayerPic\nclick ProfileScreen/Withdraw\nwait 1\nclick WithdrawMoney/RecheckEmail\nwait 1\ntoggle WithdrawMoney/PANTab on\n"
+            + "click HomeScreen/PlayerPic\nclick ProfileScreen/Withdraw\nwait until verify bank status\nclick WithdrawMoney/RecheckEmail\nwait until verify bank status\n"
+            + "toggle WithdrawMoney/PANTab on\n"
             + "click WithdrawMoney/submitbutton\nshow\nclick GenricDialogue/Hide\npick " + picture + "\nclick WithdrawMoney/uploadpanimagebutton\n"
             + "type WithdrawMoney/NameField RAHUL SHARMA\ntype WithdrawMoney/DOBField 1995-04-12\ntype WithdrawMoney/PanField ABCDE1234F\nshow\nclick WithdrawMoney/submitbutton\nshow\nwait 1\nclick WithdrawMoney/RecheckPAN\nuntil pancardtoupload\n");
         Assert.Contains("verifybank \"Verify your email and PAN first\"", screen);
