@@ -103,7 +103,7 @@ public sealed class PlayerProcess
     {
         Process = process;
         Output = new LineReader(printed);
-        process.ErrorDataReceived += (s, e) => found |= sought != null && e.Data != null && e.Data.Contains(sought); // the game's log
+        process.ErrorDataReceived += (s, e) => { var text = sought; found |= text != null && e.Data != null && e.Data.Contains(text); }; // the game's log
         process.BeginErrorReadLine();
         new Thread(Read) { IsBackground = true }.Start();
         new Thread(Feed) { IsBackground = true }.Start();
