@@ -103,7 +103,7 @@ public sealed class PlayerProcess
     {
         Process = process;
         Output = new LineReader(printed);
-        process.ErrorDataReceived += (s, e) => { var text = sought; found |= text != null && e.Data != null && e.Data.Contains(text); }; // the game's log
+        process.ErrorDataReceived += (s, e) => Seek(e.Data); // the game's log
         process.BeginErrorReadLine();
         new Thread(Read) { IsBackground = true }.Start();
         new Thread(Feed) { IsBackground = true }.Start();
@@ -136,13 +136,20 @@ public sealed class PlayerProcess
             else if (show != null) show.Add(line);
             else
             {
-                found |= sought != null && line.Contains(sought);
+                Seek(line);
                 printed.Add(line);
             }
         }
         ended = true;
         probed.Release();
         printed.CompleteAdding();
+    }
+
+    // A line printed between shows counts when it holds the text sought; the text is read once, as the probe may clear it.
+    void Seek(string line)
+    {
+        var text = sought;
+        found |= text != null && line != null && line.Contains(text);
     }
 
     void Feed()
