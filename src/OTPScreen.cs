@@ -92,7 +92,7 @@ public class OTPScreen : Screen {
     }
 
     private void OnTimeUpdate(float remainingTime, float timeElapssed, float totalTime) {
-        timerText.text = "00:" + (int)remainingTime;
+        timerText.text = "00:" + ((int)remainingTime).ToString("00");
     }
 
     private void SetData() {
@@ -127,22 +127,17 @@ public class OTPScreen : Screen {
             return;
         }
 
-        if (data.response.data.otp == otpNumber) {
-            var form = new OTPForm();
+        // The server checks the code entered.
+        var form = new OTPForm();
 
-            form.otp = data.response.data.otp;
-            form.device_id = fcmtoken;
-            form.device_type = "Android";
-            form.language = data.response.data.language;
-            form.user_id = data.response.data.user_id;
-            form.is_signup = true;
+        form.otp = otpNumber;
+        form.device_id = fcmtoken;
+        form.device_type = "Android";
+        form.language = data.response.data.language;
+        form.user_id = data.response.data.user_id;
+        form.is_signup = true;
 
-            webRequestHandler.Post(SUBMIT_URL, JsonUtility.ToJson(form), OnRecieveSubmitOTPResponce);
-        }
-        else {
-            Debug.Log("Wrong OTP entered.");
-            dialog.Show("Wrong OTP entered.");
-        }
+        webRequestHandler.Post(SUBMIT_URL, JsonUtility.ToJson(form), OnRecieveSubmitOTPResponce);
     }
     private void OnRecieveSubmitOTPResponce(string json, bool success) {
         LoginResponceData data = JsonUtility.FromJson<LoginResponceData>(json);
@@ -153,6 +148,8 @@ public class OTPScreen : Screen {
             SaveDataController.Instance.WriteData(data, LOGIN_DATA_FILE_PATH);
         }
         else {
+            Debug.Log("Wrong OTP entered.");
+            dialog.Show("Wrong OTP entered.");
             OnVerificationFailed();
         }
     }

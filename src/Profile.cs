@@ -143,6 +143,7 @@ public partial class Profile : Screen
   /// </summary>
   private void OnRecieveResponse(string json, bool success)
   {
+    if (!success) return;
     try
     {
       ProfileResponceData aa = JsonUtility.FromJson<ProfileResponceData>(json);
@@ -155,7 +156,7 @@ public partial class Profile : Screen
     }
     catch (System.Exception e)
     {
-      Console.WriteLine(e);
+      Debug.LogException(e);
     }
   }
 
@@ -173,7 +174,7 @@ public partial class Profile : Screen
     }
     catch (System.Exception e)
     {
-      Console.WriteLine(e);
+      Debug.LogException(e);
     }
 
   }
@@ -197,6 +198,12 @@ public partial class Profile : Screen
         if (profileSelectedImage == null)
         {
           return;
+        }
+        // The previous pick's picture is released; its upload copied it when it started.
+        if (profileImage.overrideSprite != null)
+        {
+          UnityEngine.Object.Destroy(profileImage.overrideSprite.texture);
+          UnityEngine.Object.Destroy(profileImage.overrideSprite);
         }
         // overrideSprite shows the pick at once without replacing the sprite that was downloaded.
         profileImage.overrideSprite = Sprite.Create(profileSelectedImage, new Rect(0, 0, profileSelectedImage.width, profileSelectedImage.height), new Vector2(0.5f, 0.5f));

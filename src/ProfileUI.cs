@@ -88,9 +88,7 @@ public class ProfileUI
   public void AddListener()
   {
     withdrawButton.onClick.AddListener(OnclickWithdraw);
-    // The share-and-earn button and the share icon go to the same handler, and both raise
-    // OnClickShareButton.
-    shareandearnButton.onClick.AddListener(OnClickShare);
+    shareandearnButton.onClick.AddListener(OnClickShareEarn);
     whatsappButton.onClick.AddListener(OnClickWhatsapp);
     emailButton.onClick.AddListener(OnClickEmail);
     instaButton.onClick.AddListener(OnClickInsta);
@@ -104,7 +102,7 @@ public class ProfileUI
   public void RemoveListner()
   {
     withdrawButton.onClick.RemoveListener(OnclickWithdraw);
-    shareandearnButton.onClick.RemoveListener(OnClickShare);
+    shareandearnButton.onClick.RemoveListener(OnClickShareEarn);
     whatsappButton.onClick.RemoveListener(OnClickWhatsapp);
     emailButton.onClick.RemoveListener(OnClickEmail);
     instaButton.onClick.RemoveListener(OnClickInsta);
@@ -120,6 +118,11 @@ public class ProfileUI
   private void OnClickShare()
   {
     OnClickShareButton();
+  }
+
+  private void OnClickShareEarn()
+  {
+    OnClickShareEarnButton();
   }
 
   private void OnClickWhatsapp()
@@ -150,14 +153,15 @@ public class ProfileUI
   {
     playerName.text = loginData.full_name;
     phone.text = loginData.phone;
-    float val;
-    // Text that does not parse as a number is shown trimmed as sent; a null string would throw
-    // here.
-    totalbalance.text = float.TryParse(data.total_cash_amount, out val)? RoundToTwo(val): data.total_cash_amount.Trim();
+    float val, win, bonus;
+    // The total is cash + winnings + bonus, as on the home screen. Text that does not parse as a number
+    // is shown trimmed as sent; a null string would throw here.
+    totalbalance.text = float.TryParse(data.total_cash_amount, out val) && float.TryParse(data.total_winning_amount, out win) && float.TryParse(data.cash_bonus_amount, out bonus)
+      ? RoundToTwo(val + win + bonus) : data.total_cash_amount.Trim();
     float val1;
     totalWinAmount.text = float.TryParse(data.total_winning_amount, out val1)? RoundToTwo(val1):data.total_winning_amount.Trim();
     float val2;
-    // Reads total_cash_amount, the same field used for the total balance.
+    // The deposited amount is the cash balance, total_cash_amount.
     depositAmount.text = float.TryParse(data.total_cash_amount, out val2)? RoundToTwo(val2):data.total_cash_amount.Trim();
     float val3;
     bonusCash.text = float.TryParse(data.cash_bonus_amount, out val3)? RoundToTwo(val3):data.cash_bonus_amount.Trim();

@@ -77,16 +77,24 @@ public class RegistrationScreen : Screen
     form.email = emailInput.text;
     // No password is collected; sign-up uses the mobile number.
     form.password = string.Empty;
-    // long.Parse throws on empty, spaced or non-digit input, so no request is sent in that case.
-    form.mobile_number = long.Parse(mobileInput.text);
+    // Empty, spaced or non-digit input sends no request.
+    if (!long.TryParse(mobileInput.text, out form.mobile_number))
+    {
+      dialog.Show("Please enter a valid mobile number");
+      return;
+    }
     form.invite_code = promoCodeInput.text;
-    // The success flag is not passed on; the response body alone decides the outcome.
     webRequestHandler.Post(REGISTERATION_URL, JsonUtility.ToJson(form), OnRecieveRegistrationResponce);
   }
 
   private void OnRecieveRegistrationResponce(string json, bool success)
   {
     Debug.Log(json);
+    if (!success)
+    {
+      dialog.Show("Something went wrong. Please try again.");
+      return;
+    }
     // A body that is not valid JSON makes the parse fail before the status check runs.
     LoginResponceData loginResponce = JsonUtility.FromJson<LoginResponceData>(json);
 

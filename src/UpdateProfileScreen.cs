@@ -82,6 +82,7 @@ public class UpdateProfileScreen : Screen
     private void OnPersonalInfoResponceRecieved(string json, bool success)
     {
         Debug.Log("Sam : " + json);
+        if (!success) return;
         var data = JsonUtility.FromJson<JsonPerosnalDetailsResponseData>(json);
         PerosnalDetailsData perosnalDetails = data.response.data;
         SetUIData(data.response.data);
@@ -109,6 +110,11 @@ public class UpdateProfileScreen : Screen
     }
     private void OnUpdateRequestProcessed(string json, bool success)
     {
+        if (!success)
+        {
+            dialog.Show("Something went wrong. Please try again.");
+            return;
+        }
         var data = JsonUtility.FromJson<JsonUpdateProfileResponseData>(json);      
         PersonalInfoRequest();
         dialog.Show(data.response.message);

@@ -40,6 +40,11 @@ public class VersionCheckScreen : Screen
     void OnVersionCheckRequestProcessed(string json, bool success)
     {
         Debug.Log(json);
+        if (!success)
+        {
+            onClickNext();
+            return;
+        }
         string version_code = JSON.Parse(json)["response"]["data"]["version_code"];
 
         Debug.Log("App Ver: " + int.Parse(Application.version) + "Server Ver: " + int.Parse(version_code));

@@ -29,6 +29,7 @@ public class LoginTests
         using var run = new GameRun();
         var shows = run.Play(register + SignUp("98765x", "wait 1") + SignUp("9876543210", "until OTPScreen")).Split("Canvas\n");
         Assert.Contains("RegistrationScreen \"Register\"", shows[1]);
+        Assert.Contains("GenricDialogue\n    Message \"Please enter a valid mobile number\"", shows[1]);
         Assert.Contains("OTPScreen \"Enter the OTP sent to\"\n    PhoneNumber \"+91 9876543210\"", shows[2]);
         Assert.Single(Regex.Matches(run.Log, "SignUp"));
         Assert.Contains("SignUp 200 {\"username\":\"Rahul\",\"email\":\"rahul@mail.example\",\"password\":\"\",\"mobile_number\":9876543210,\"invite_code\":\"FRIEND10\"", run.Log);
@@ -37,23 +38,32 @@ public class LoginTests
         var screen = refused.Play(register + SignUp("9876543210", "until GenricDialogue"));
         Assert.Contains("GenricDialogue\n    Message \"Mobile number already registered.\"", screen);
         Assert.DoesNotContain("OTPScreen", screen);
+
+        using var failed = new GameRun();
+        File.Delete(Path.Combine(failed.DataDir, "SignUp.json"));
+        Assert.Contains("Message \"Something went wrong. Please try again.\"", failed.Play(register + SignUp("9876543210", "until GenricDialogue")));
     }
 
-    // An expired OTP needs its 10 minutes to pass, too long for a test.
+    // An expired OTP needs its 10 minutes to pass, too long for a test. The login reply holds no OTP: the server checks it.
     [Fact]
     public void OtpChecksTheCodeTakesTheSmsResendsAfterTheCountdownAndSavesTheLogin()
     {
+        using var wrong = new GameRun("wrong-otp");
+        var screen = wrong.Play(ToOtp + "type OTPScreen/OTP 1111\nclick OTPScreen/Submit\nuntil GenricDialogue\nshow\n");
+        Assert.Contains("GenricDialogue\n    Message \"Wrong OTP entered.\"", screen);
+        Assert.Contains("verifyOtp 200 {\"otp\":\"1111\"", wrong.Log);
+        Assert.False(File.Exists(Path.Combine(wrong.PhoneDir, "LoginData")));
+
         using var run = new GameRun();
-        var shows = run.Play(ToOtp + "click OTPScreen/Submit\nshow\nclick GenricDialogue/Hide\ntype OTPScreen/OTP 1111\nclick OTPScreen/Submit\nshow\n"
+        var shows = run.Play(ToOtp + "click OTPScreen/Submit\nshow\n"
             + "click GenricDialogue/Hide\nsms 1234 is your OTP\nclick OTPScreen/ResendOTP\nshow\nwait 33\nclick OTPScreen/ResendOTP\nclick OTPScreen/Submit\n" + GameRun.Home + "show\n").Split("Canvas\n");
         Assert.Contains("GenricDialogue\n    Message \"Please enter the OTP\"", shows[1]);
-        Assert.Contains("GenricDialogue\n    Message \"Wrong OTP entered.\"", shows[2]);
         Assert.DoesNotContain("verifyOtp", run.Log.Split("resendOtp")[0]);
-        Assert.Matches("OTP \\[input \"1234\"\\]\n.*\n.*\n    ResendOTPCount \"00:2\\d\"", shows[3]);
-        Assert.DoesNotContain("GenricDialogue", shows[3]);
+        Assert.Matches("OTP \\[input \"1234\"\\]\n.*\n.*\n    ResendOTPCount \"00:2\\d\"", shows[2]);
+        Assert.DoesNotContain("GenricDialogue", shows[2]);
         Assert.Single(Regex.Matches(run.Log, "resendOtp 200 \\{\"mobile_number\":9876543210\\}"));
         Assert.Contains("verifyOtp 200 {\"otp\":\"1234\",\"device_id\":\"emulator\",\"device_type\":\"Android\",\"language\":\"en\",\"user_id\":25", run.Log);
-        Assert.Contains("HomeScreen", shows[4]);
+        Assert.Contains("HomeScreen", shows[3]);
         Assert.True(File.Exists(Path.Combine(run.PhoneDir, "LoginData")));
     }
 

@@ -13,12 +13,12 @@ public class ProfileTests
         using var run = new GameRun();
         var picture = Path.Combine(run.DataDir, "wide.png");
         using (var png = File.Create(picture)) new ImageWriter().WritePng(new byte[600 * 300 * 3], 600, 300, ColorComponents.RedGreenBlue, png);
-        var screen = run.Play(GameRun.Login + OpenProfile + "pick " + picture + "\nclick ProfileScreen/Camera\nwait 1\nshow until TotalBalance \"50.46\"\n"
+        var screen = run.Play(GameRun.Login + OpenProfile + "pick " + picture + "\nclick ProfileScreen/Camera\nwait 1\nshow until TotalBalance \"80.96\"\n"
             + "click ProfileScreen/UpdateProfile\nshow\nclick UpdateProfile/Back\nclick ProfileScreen/Transaction\nshow\nclick TransactionScreen/Back\n"
             + "click ProfileScreen/DepositButton\nshow\nclick AddCashScreen/Back\n" + OpenProfile + "click ProfileScreen/Shareandearn\nshow\n"
             + "click Refer&EarnScreen/Back\n" + OpenProfile + "click ProfileScreen/Withdraw\nshow\n");
         Assert.Contains("ProfilePic <picture 512x256>", screen);
-        Assert.Contains("TotalBalance \"50.46\"\n    TotalDepositamount \"50.46\"\n    TotalWinningamount \"20.5\"\n    BonusCash \"10\"\n"
+        Assert.Contains("TotalBalance \"80.96\"\n    TotalDepositamount \"50.46\"\n    TotalWinningamount \"20.5\"\n    BonusCash \"10\"\n"
             + "    TournamentNo \"7\"\n    BattlesNo \"4\"", screen);
         Assert.Matches("uploadProfilePicnew 200 --.*name=user_id +25 .*name=image; filename=myprofile.jpg", run.Log);
         foreach (var opened in new[] { "UpdateProfile", "TransactionScreen", "AddCashScreen", "Refer&EarnScreen", "WithdrawMoney" })
@@ -40,8 +40,11 @@ public class ProfileTests
             + "\"mobile\":\"9876543210\",\"address\":\"12 Park Street\",\"city\":\"Mumbai\",\"state\":\"Delhi\",\"country\":\"India\",\"pincode\":\"110001\",\"gender\":\"Female\"", run.Log);
         Assert.Contains("Message \"Profile updated successfully.\"", screen);
 
-        screen = run.Play(GameRun.Relaunch + "click HomeScreen/Footer/Menu\nshow\n");
+        File.Delete(Path.Combine(run.DataDir, "updatePersonalDetails.json"));
+        screen = run.Play(GameRun.Relaunch + "click HomeScreen/Footer/Menu\nshow\nclick MenuScreen/Back\n" + OpenProfile
+            + "click ProfileScreen/UpdateProfile\nclick UpdateProfile/UpdateButton\nshow until Something went wrong. Please try again.\n");
         Assert.Contains("PlayerName \"Rahul Verma\"", screen);
+        Assert.Contains("Message \"Something went wrong. Please try again.\"", screen);
     }
 
     [Fact]

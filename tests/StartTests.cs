@@ -18,6 +18,10 @@ public class StartTests
         Assert.Contains("OldVersion \"A new version is available.\"\n      DownloadButton [button]", screen);
         Assert.DoesNotContain("LanguageSelectionScreen", screen);
         Assert.Contains("OpenURL https://quiz.example/", screen);
+
+        using var failed = new GameRun();
+        File.Delete(Path.Combine(failed.DataDir, "getUpdatedVersion.json"));
+        Assert.Contains("LanguageSelectionScreen \"Choose your language\"", failed.Play("until LanguageSelectionScreen/NextButton\nshow\n"));
     }
 
     [Fact]
