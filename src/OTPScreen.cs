@@ -112,6 +112,7 @@ public class OTPScreen : Screen {
     }
 
     private void OnRecieveResendResponce(string json, bool success) {
+        if (!success) return;
         data = JsonUtility.FromJson<LoginResponceData>(json);
         SetData();
     }
@@ -140,6 +141,10 @@ public class OTPScreen : Screen {
         webRequestHandler.Post(SUBMIT_URL, JsonUtility.ToJson(form), OnRecieveSubmitOTPResponce);
     }
     private void OnRecieveSubmitOTPResponce(string json, bool success) {
+        if (!success) {
+            dialog.Show("Something went wrong. Please try again.");
+            return;
+        }
         LoginResponceData data = JsonUtility.FromJson<LoginResponceData>(json);
         Debug.Log(OTP_VERIFICATION_MESSAGE);
         Debug.Log(data.response.message);

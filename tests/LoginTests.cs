@@ -54,6 +54,11 @@ public class LoginTests
         Assert.Contains("verifyOtp 200 {\"otp\":\"1111\"", wrong.Log);
         Assert.False(File.Exists(Path.Combine(wrong.PhoneDir, "LoginData")));
 
+        using var failed = new GameRun();
+        foreach (var reply in new[] { "resendOtp.json", "verifyOtp.json" }) File.Delete(Path.Combine(failed.DataDir, reply));
+        screen = failed.Play(ToOtp + "wait 33\nclick OTPScreen/ResendOTP\nwait until resendOtp failed\ntype OTPScreen/OTP 1234\nclick OTPScreen/Submit\nuntil GenricDialogue\nshow\n");
+        Assert.Contains("Message \"Something went wrong. Please try again.\"", screen);
+
         using var run = new GameRun();
         var shows = run.Play(ToOtp + "click OTPScreen/Submit\nshow\n"
             + "click GenricDialogue/Hide\nsms 1234 is your OTP\nclick OTPScreen/ResendOTP\nshow\nwait 33\nclick OTPScreen/ResendOTP\nclick OTPScreen/Submit\n" + GameRun.Home + "show\n").Split("Canvas\n");
