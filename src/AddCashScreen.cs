@@ -92,6 +92,7 @@ public class AddCashScreen : Screen
             Button editorButton = screen.transform.Find("EditorButton", true).GetComponent<Button>();
             editorButton.gameObject.SetActive(true);
 
+            editorButton.onClick.RemoveAllListeners();
             editorButton.onClick.AddListener(() =>
             {
                 PostPayment();
@@ -109,7 +110,7 @@ public class AddCashScreen : Screen
         }
 
         Debug.LogError("OrderID: " + couponData.order_id + "\nAmount" + amount);
-        UpdateTransactionForm updateTransactionForm = new UpdateTransactionForm(loginData.user_id, int.Parse(couponData.order_id), int.Parse(amount), 22363060, couponData.coupon_code_id, couponData.discount_amount);
+        UpdateTransactionForm updateTransactionForm = new UpdateTransactionForm(loginData.user_id, couponData.order_id, amount, 22363060, couponData.coupon_code_id, couponData.discount_amount);
         
         Debug.LogError("Payment update\n" + JsonUtility.ToJson(updateTransactionForm));
         webRequestHandler.Post(UPDATE_TRANSACTION, JsonUtility.ToJson(updateTransactionForm), (string message, bool status) =>
@@ -137,6 +138,7 @@ public class AddCashScreen : Screen
 
     void OnApplyCodeProcessed(string json, bool success)
     {
+        if (!success) return;
         CouponCodeResponceData couponCodeResponce = JsonUtility.FromJson<CouponCodeResponceData>(json);
         StatusText.text = couponCodeResponce.response.message;
         couponData = couponCodeResponce.response.status ? couponCodeResponce.response.data : null;
@@ -166,8 +168,8 @@ public class ApplyCouponForm
 public class UpdateTransactionForm
 {
     public int user_id;
-    public int order_id;
-    public int txn_amount;
+    public string order_id;
+    public string txn_amount;
     public int txn_id;
     public int coupon_id;
     public int discount_amount;
@@ -177,7 +179,7 @@ public class UpdateTransactionForm
     public string currency = "INR";
     public string checksum = "CHECKSUM30000799";
 
-    public UpdateTransactionForm(int userid , int orderid,int amount, int tx_id, int couponid, int disc_amount)
+    public UpdateTransactionForm(int userid , string orderid,string amount, int tx_id, int couponid, int disc_amount)
     {
         user_id = userid;
         order_id = orderid;

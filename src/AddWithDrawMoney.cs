@@ -32,6 +32,7 @@ public class AddWithDrawMoney : Screen
     }
     void OnVerifyBankDetailsRequestProcessed(string json, bool success)
     {
+        if (!success) return;
         JsonBankDetailsResponseData jsonBankDetailsResponseData = JsonUtility.FromJson<JsonBankDetailsResponseData>(json);
         winningamount.text = jsonBankDetailsResponseData.response.data.winning_amount;
         banknametext.text = jsonBankDetailsResponseData.response.data.bank_name;
@@ -51,6 +52,11 @@ public class AddWithDrawMoney : Screen
 
     void OnVerifyRequestProcessed(string json, bool success)
     {
+        if (!success)
+        {
+            dialog.Show("Something went wrong. Please try again.");
+            return;
+        }
         JsonAddWithDrawResponseData jsonDataResponce = JsonUtility.FromJson<JsonAddWithDrawResponseData>(json);
         Debug.Log("Alex OnVerifyRequestProcessed :" + jsonDataResponce.response.message);
         dialog.Show(jsonDataResponce.response.message);

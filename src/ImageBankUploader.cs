@@ -104,6 +104,7 @@ public class ImageBankUploader : MonoBehaviour
                 bytes = textureToProcess.EncodeToJPG();
                 break;
         }
+        Destroy(textureToProcess);
         // Gives both extension and MIME subtype, e.g. JPG with name "doc" sends "doc.jpg" as
         // "image/jpg".
         string imgType = this.ImageBankType.ToString().ToLower();

@@ -50,6 +50,7 @@ public class TransactionsScreen : Screen
     }
 
     private void OnTransactionRequestProcessed(string json, bool success) {
+        if (!success) return;
         Debug.Log("json = " + json);
 
         var data = JsonUtility.FromJson<JsonTransactionResponseData>(json);

@@ -156,8 +156,9 @@ public class WithdrawMoneyScreen : Screen
     }
     public Texture2D GetImage(int size)
     {
-        // The previous pick is cleared first. If the user cancels, selectedImage stays null, and
+        // The previous pick is destroyed first. If the user cancels, selectedImage stays null, and
         // UpdatePanDetails will then refuse to submit.
+        UnityEngine.Object.Destroy(selectedImage);
         selectedImage = null;
 
         // NativeGallery calls this callback when the user picks an image or cancels, with a null
@@ -188,8 +189,9 @@ public class WithdrawMoneyScreen : Screen
     }
     public Texture2D GetImageBank(int size)
     {
-        // The previous pick is cleared first. If the user cancels, selectedBankImage stays null,
+        // The previous pick is destroyed first. If the user cancels, selectedBankImage stays null,
         // and UpdateBankDetails will send its blank placeholder instead.
+        UnityEngine.Object.Destroy(selectedBankImage);
         selectedBankImage = null;
 
         NativeGallery.MediaPickCallback callback = delegate (string path)
@@ -235,8 +237,7 @@ public class WithdrawMoneyScreen : Screen
 
     private void OnresponseWithdraw(string json, bool success)
     {
-        // The success flag is not checked. A reply that fails to parse or lacks data will throw
-        // when the fields are read.
+        if (!success) return;
         JsonWithdrawResponseData response = JsonUtility.FromJson<JsonWithdrawResponseData>(json);
         Debug.Log("response: " + json);
         email_verify = response.response.data.email_verify;
@@ -281,7 +282,7 @@ public class WithdrawMoneyScreen : Screen
             panunderreviewholder.SetActive(false);
             panverified.SetActive(true);
         }
-        // The bankUnderReview flag keeps the bank panel on "under review" after a local submit,
+        // The bankUnderReview flag keeps the bank panel on "under review" after an accepted submit,
         // even if a later status check still reports 0.
         if (bank_verify == 0 && !bankUnderReview)
         {
@@ -447,6 +448,11 @@ public class WithdrawMoneyScreen : Screen
 
     private void OnVerifyRequestProcessed(string json, bool success)
     {
+        if (!success)
+        {
+            dialog.Show("Something went wrong. Please try again.");
+            return;
+        }
         Debug.Log("json :" + json);
         JsonVerifyEmailResponseData response = JsonUtility.FromJson<JsonVerifyEmailResponseData>(json);
 
@@ -493,6 +499,9 @@ public class WithdrawMoneyScreen : Screen
         .OnError((error) =>
         {
             Debug.Log(error);
+            pancardtoupload.SetActive(true);
+            panunderreviewholder.SetActive(false);
+            dialog.Show("Something went wrong. Please try again.");
         })
         .OnComplete((text) =>
         {
@@ -525,7 +534,7 @@ public class WithdrawMoneyScreen : Screen
         UploadPANAPI(selectedImage, myform);
 
         // The PAN panel switches to "under review" straight away, without waiting for the upload
-        // to finish. The next status check corrects it from the server.
+        // to finish; a failed upload switches it back. The next status check corrects it from the server.
         pancardtoupload.SetActive(false);
         panunderreviewholder.SetActive(true);
     }
@@ -599,13 +608,18 @@ public class WithdrawMoneyScreen : Screen
 
     private void OnVerifyBankRequestProcessed(string json, bool success)
     {
+        if (!success)
+        {
+            dialog.Show("Something went wrong. Please try again.");
+            return;
+        }
         Debug.Log("tester bank uploaded" + json);
         JsonBankResponseData response = JsonUtility.FromJson<JsonBankResponseData>(json);
-        // Any reply, even a failed one, puts the bank panel under review and sets the local flag
-        // until a status check returns 2.
-        accountcardtoupload.SetActive(false);
-        accountunderreview.SetActive(true);
-        bankUnderReview = true;
+        // An accepted reply puts the bank panel under review and sets the local flag until a
+        // status check returns 2; a refused one keeps the form for a resubmit.
+        accountcardtoupload.SetActive(!response.response.status);
+        accountunderreview.SetActive(response.response.status);
+        bankUnderReview = response.response.status;
         if (response.response.status == false)
         {
             Debug.Log("Tester OnVerifyBankRequestProcessed :" + response.response.message);

@@ -13,6 +13,8 @@ public class AddCashTests
         var player = run.Start(GameRun.Login + "click HomeScreen/AddMoney\nwait 1\nclick AddCashScreen/Rs50Button\nshow\n"
             + "click AddCashScreen/Rs100Button\nshow\ntype AddCashScreen/EnterCouponCode BAD\nclick AddCashScreen/ApplyCode\nshow until Invalid coupon code.\n"
             + "click AddCashScreen/AddCashButton\nwait 2\n", more: true);
+        var log = "";
+        player.Process.ErrorDataReceived += (s, e) => log += e.Data + "\n";
         const string status = "statusText \"Coupon applied: Rs.10 off.\"";
         var shown = "";
         for (string line; !shown.Contains("Invalid coupon code.") && (line = player.Output.ReadLine()) != null;) shown += line + "\n";
@@ -20,7 +22,12 @@ public class AddCashTests
         player.Send("click AddCashScreen/Rs500Button\ntype AddCashScreen/EnterCouponCode SAVE10\nclick AddCashScreen/ApplyCode\nshow until " + status + "\n", false);
         for (string line; !shown.Contains(status) && (line = player.Output.ReadLine()) != null;) shown += line + "\n";
         run.Reply("profile.json", File.ReadAllText(Path.Combine(run.DataDir, "profile.json")).Replace("50.456", "150"));
-        player.Send("click AddCashScreen/AddCashButton\nshow until CurrentBalanceAmount \"180.5\"\n");
+        player.Send("click AddCashScreen/AddCashButton\nshow until CurrentBalanceAmount \"180.5\"\n", false);
+        for (string line; !shown.Contains("CurrentBalanceAmount \"180.5\"") && (line = player.Output.ReadLine()) != null;) shown += line + "\n";
+        // A failed coupon request keeps the applied coupon; a payment of decimals still posts its update.
+        File.Delete(Path.Combine(run.DataDir, "applyCouponCode.json"));
+        player.Send("click AddCashScreen/ApplyCode\nwait until applyCouponCode failed\ntype AddCashScreen/AmountToAdd 99.5\n"
+            + "click AddCashScreen/AddCashButton\nwait until Transaction update response\n");
         var shows = (shown + player.Output.ReadToEnd()).Split("Canvas\n");
         Assert.Contains("CurrentBalanceAmount \"80.956\"\n    AmountToAdd [input \"50\"]", shows[1]);
         Assert.Contains("AmountToAdd [input \"100\"]", shows[2]);
@@ -29,8 +36,10 @@ public class AddCashTests
         Assert.Contains(status, shows[4]);
         Assert.Contains("WebView https://quiz.gardavo.com/dev_quiz/Home/addMoney?user_id=25&amount=500&order_id=25", shows[4]);
         Assert.Contains("CurrentBalanceAmount \"180.5\"", shows[5]);
-        Assert.Single(Regex.Matches(run.Log, "updateTransactions"));
+        Assert.Equal(2, Regex.Matches(run.Log, "updateTransactions").Count);
+        Assert.Contains("updateTransactions 200 {\"user_id\":25,\"order_id\":\"2512345\",\"txn_amount\":\"99.5\"", run.Log);
+        Assert.DoesNotContain("NullReferenceException", log);
         Assert.Matches("\"coupon_code\":\"BAD\".*\n.*/profile 200(.|\n)*applyCouponCode 200 .*\"coupon_code\":\"SAVE10\"(.|\n)*"
-            + "updateTransactions 200 \\{\"user_id\":25,\"order_id\":2512345,\"txn_amount\":500,.*\"coupon_id\":3,\"discount_amount\":10(.|\n)*/profile 200", run.Log);
+            + "updateTransactions 200 \\{\"user_id\":25,\"order_id\":\"2512345\",\"txn_amount\":\"500\",.*\"coupon_id\":3,\"discount_amount\":10(.|\n)*/profile 200", run.Log);
     }
 }
