@@ -100,6 +100,7 @@ public abstract class ImageFormUploader<TUploader, TImageType> : MonoBehaviour w
         // The type's name is PNG or JPG; lower-cased it is also the extension and MIME subtype.
         string imgType = imageType.ToString().ToLower();
         byte[] bytes = imgType == "png" ? textureToProcess.EncodeToPNG() : textureToProcess.EncodeToJPG();
+        Destroy(textureToProcess);
 
         foreach (var field in fields)
         {
