@@ -241,6 +241,10 @@ public class GamePlayScreen : Screen, IOnEventCallback {
       }
 
       private void OnDownloadQuetionRequestProcessed (string json, bool success) {
+            if (!success) {
+                  EndGame ();
+                  return;
+            }
 
             InitializeData (json);
 
@@ -463,6 +467,7 @@ public class GamePlayScreen : Screen, IOnEventCallback {
                   if (!option.IsCorrectAnswer) {
                         myOptionIndex = i;
                         OnSelectOption (option, myOptionIndex);
+                        DeRegisterAnswerClick ();
                         break;
                   }
             }

@@ -10,7 +10,8 @@ using Xunit;
 
 // Job 12: two players over the Photon relay find each other for the same battle, swap profiles, play every
 // question with their answers crossing over and both reach the result screen with the same scores, mirrored; then
-// one searches on from the result screen and the other, still connected, joins that room at once for a second battle.
+// one searches on from the result screen and the other, still connected, joins that room at once for a second battle,
+// in which she lets the first question time out and clicks after it; then a third, whose questions fail to download.
 public class BattleTests
 {
     static string Q(int first) => $"{{\"question\":\"Q\",\"options\":[{{\"options\":\"A\",\"correct_answer\":{first}}},{{\"options\":\"B\",\"correct_answer\":{1 - first}}}]}}";
@@ -34,6 +35,7 @@ public class BattleTests
         // Rahul answers within half a second of each question; Priya 2 s after she sees it, so that he is the faster.
         string priyaAnswers = string.Concat(Enumerable.Range(1, 3).Select(i => $"shows until QuetionCounter \"{i}/3\"\nwait 2\n{answer}"))
             + "shows until StartingBattleText\n";
+        string lateAnswers = priyaAnswers.Replace("1/3\"\nwait 2\n", "1/3\"\nshows until Timer \"0\"\nwait 1.5\n");
         var players = new List<Process> { relay };
         try
         {
@@ -45,7 +47,7 @@ public class BattleTests
             string[][] Shown() => output.Select(o => { lock (o) return Battles(o.ToString()); }).ToArray();
             // Once Rahul waits in a room of his own, Priya starts the next battle and joins it at once.
             Assert.True(SpinWait.SpinUntil(() => rooms == 2 && Shown().All(b => b.Length == 1), 300000));
-            priya.Send(battle + priyaAnswers, false);
+            priya.Send(battle + lateAnswers + "click ResultScreen/Cancle\n", false);
             Assert.True(SpinWait.SpinUntil(() => Shown().All(b => b.Length == 2), 300000));
             var battles = Shown();
             Assert.Contains("Playername2 \"Priya Singh\"", battles[0][0]);
@@ -55,7 +57,7 @@ public class BattleTests
             {
                 var shown = battles.Select(b => Result(b[i])).ToArray();
                 int rahulScore = Score(shown[0], "Rahul Sharma"), priyaScore = Score(shown[0], "Priya Singh");
-                Assert.Equal(2 * (6 + 1 + 1), rahulScore + priyaScore); // two rounds right on both sides: 6 to the faster, 1 to each
+                Assert.Equal(2 * (6 + 1 + 1) - i, rahulScore + priyaScore); // two rounds right on both sides: 6 to the faster, 1 to each; Priya's late first question gives her none
                 Assert.Equal(new[] { Title(rahulScore, priyaScore), Title(priyaScore, rahulScore) }, shown.Select(s => s[0]));
                 Assert.Equal(new[] { rahulScore, priyaScore }, new[] { Score(shown[1], "Rahul Sharma"), Score(shown[1], "Priya Singh") });
                 scores.AddRange(new[] { rahulScore, priyaScore });
@@ -66,6 +68,12 @@ public class BattleTests
                 Assert.Matches($"joinGameWalletAmount(.|\n)*JoinBattle(.|\n)*BattleResult .*\"score\":{score},(.|\n)*BattleResult .*\"score\":{next},", run.Log);
             }
             Assert.Contains("BattleQuestion", run1.Log + run2.Log);
+            // Rahul, master of the third room, gets no questions: the battle ends as a draw.
+            Assert.True(SpinWait.SpinUntil(() => rooms == 3, 300000));
+            File.Delete(Path.Combine(run1.DataDir, "BattleQuestion.json"));
+            priya.Send(battle, false);
+            Assert.True(SpinWait.SpinUntil(() => Shown()[0].Length == 3, 300000));
+            Assert.Equal(new[] { "Draw", "Rahul Sharma", "0", "Priya Singh", "0" }, Result(Shown()[0][2]));
         }
         finally
         {
