@@ -45,8 +45,8 @@ public class PlayerSearchScreen : Screen, IOnEventCallback, IInRoomCallbacks
     player1Name.text = data.response.data.full_name;
     LoadProfile();
     cancle = screen.transform.Find("Cancle", true).GetComponent<Button>();
-    // Registers for OnEvent and the room callbacks; OnClickCancel is the only place here that
-    // unregisters.
+    // Registers for OnEvent and the room callbacks; OnClickCancel unregisters, and so does the
+    // opponent's profile once it has arrived.
     PhotonNetwork.AddCallbackTarget(this);
   }
   /// <summary>
@@ -150,6 +150,7 @@ public class PlayerSearchScreen : Screen, IOnEventCallback, IInRoomCallbacks
         GamePlayScreen.OpponentData = JsonUtility.FromJson<ProfileData>(opponentData.Json);
         player2Name.text = GamePlayScreen.OpponentData.name;
         webRequestHandler.DownloadImage(GamePlayScreen.OpponentData.image, OnDownloadComplete1);
+        PhotonNetwork.RemoveCallbackTarget(this);
 
         break;
     }
@@ -163,8 +164,11 @@ public class PlayerSearchScreen : Screen, IOnEventCallback, IInRoomCallbacks
   /// </summary>
   public void OnPlayerEnteredRoom(Player newPlayer)
   {
-    // If the profile response has not arrived yet, this sends the profile in whatever state it is
-    // at that moment.
+    // Until the profile response arrives there is nothing to send; OnRecieveResponse sends it then.
+    if (profileData == null)
+    {
+      return;
+    }
     object content = new NetworkProfileData(JsonUtility.ToJson(profileData));
     Debug.Log("responceData.response.data " + content);
     PhotonNetwork.RaiseEvent(1, content, new RaiseEventOptions { Receivers = ReceiverGroup.Others }, SendOptions.SendReliable);

@@ -135,13 +135,13 @@ public class ResultScreen : Screen
 
     private void OnTimerStart(float time)
     {
-        // Adds one to the truncated time so the label never reads zero while time remains, e.g.
-        // 9.4 seconds left shows "10 seconds".
-        startingNextGameText.text = "Starting new game in " + ((int)time + 1) + " seconds.";
+        // Rounds up so the label never reads zero while time remains: 9.4 and 10 seconds left both
+        // show "10 seconds".
+        startingNextGameText.text = "Starting new game in " + (int)System.Math.Ceiling(time) + " seconds.";
     }
     public void OnUpdateTimer(float remainingTime, float timeElapssed, float totalTime)
     {
-        startingNextGameText.text = "Starting new game in " + ((int)remainingTime + 1) + " seconds.";
+        startingNextGameText.text = "Starting new game in " + (int)System.Math.Ceiling(remainingTime) + " seconds.";
 
     }
 

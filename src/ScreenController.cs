@@ -58,6 +58,8 @@ public class ScreenController : MonoBehaviour
     private void OnDestroy()
     {
         Debug.LogError("OnDestroy1");
+        FirebaseMessaging.TokenReceived -= OnTokenReceived;
+        FirebaseMessaging.MessageReceived -= OnMessageReceived;
     }
 
     private void OnApplicationDestroy()
@@ -370,6 +372,11 @@ public class ScreenController : MonoBehaviour
             };
         };
         RegisterFooterButton(screen);
+        // A footer button leaves the menu for a screen of its own, so the screen behind the menu goes too.
+        screen.OnClickHomeButton = () => { backgroundScreen.Hide(); ShowHomeScreen(); };
+        screen.OnClickLeaderboardButton = () => { backgroundScreen.Hide(); ShowLeaderBoardScreen(); };
+        screen.OnClickReferButton = () => { backgroundScreen.Hide(); ShowReferEarnScreen(); };
+        screen.OnClickMyQuizButton = () => { backgroundScreen.Hide(); ShowMyQuizScreen(); };
         ShowOverCurrentScreen(screen);
     }
 
