@@ -76,12 +76,14 @@ public class BattleLeaderboardScreen : Screen
 
     void OnBattleLeaderboardRequestProcessed(string json, bool success)
     {
+        if (!success) return;
         BattleLeaderBoardResponseData responceData = JsonUtility.FromJson<BattleLeaderBoardResponseData>(json);
         PopulateBattleLeaderBoard(responceData);
     }
 
     void OnCheckWalletRequestProcessed(string json, bool success)
     {
+        if (!success) return;
         JsonWalletCheckResponseData responceData = JsonUtility.FromJson<JsonWalletCheckResponseData>(json);
         if (responceData.response.message == BALANCE_MESSAGE)
         {

@@ -272,8 +272,7 @@ public class HomeScreen : Screen
     private readonly string BATTLE_CARDS_DATA_URL = "https://quiz.triviahost.example/dev_quiz/WebServices/BattleRooms";
     private void OnBattleCardsDataRequestProcessed(string json, bool success)
     {
-        // The success flag is not read, so a failed request still goes through parsing and
-        // UpdateScreen.
+        if (!success) return;
         FronJsonToBattleScreenData responceData = JsonUtility.FromJson<FronJsonToBattleScreenData>(json);
 
         BattleScreenData finalBattleScreenData = new BattleScreenData(responceData);
@@ -300,7 +299,7 @@ public class HomeScreen : Screen
 
     private void OnTournamentCardsDataRequestProcessed(string json, bool success)
     {
-
+        if (!success) return;
         FronJsonToTournamentScreenData responceData = JsonUtility.FromJson<FronJsonToTournamentScreenData>(json);
 
         TournamentScreenData finalTournamentScreenData = new TournamentScreenData(responceData);
@@ -374,7 +373,7 @@ public class HomeScreen : Screen
         }
         catch (Exception e)
         {
-            Console.WriteLine(e);
+            Debug.LogError(e);
         }
     }
 
@@ -382,6 +381,7 @@ public class HomeScreen : Screen
     Transform adHolder;
     private void OnRecieveBannerResponse(string json, bool success)
     {
+        if (!success) return;
         JsonBannerResponseData bannerData = JsonUtility.FromJson<JsonBannerResponseData>(json);
         adHolder.DestroyAllChildren();
         // Each banner image is downloaded separately, so banners appear in completion order, not

@@ -61,6 +61,7 @@ public class LeaderboardScreen : Screen
 
     private void OnLeaderboardRequestProcessed(string json, bool success)
     {
+        if (!success) return;
         JSONLeaderBoardScreenData responceData = JsonUtility.FromJson<JSONLeaderBoardScreenData>(json);
 
         PopulateLeaderBoard(responceData);

@@ -35,7 +35,7 @@ public class MyQuizScreen : Screen {
     }
 
     private void OnMyQuizRequestProcessed(string json, bool success) {
-
+        if (!success) return;
 
         JsonMyQuizResponseData response = JsonUtility.FromJson<JsonMyQuizResponseData>(json);
         PopulateCards(response);

@@ -34,7 +34,7 @@ public class NotificationScreen : Screen{
         webRequestHandler.Post(NOTIFICATION_URL, JsonUtility.ToJson(form), OnNotifyRequestProcessed);
     }
     private void OnNotifyRequestProcessed(string json, bool success) {
-
+        if (!success) return;
         Debug.Log(" Noitification is Reaceave...." + json);
         JsonNotificationResponseData response = JsonUtility.FromJson<JsonNotificationResponseData>(json);
         PopulateCards(response);

@@ -160,6 +160,7 @@ public class TournamentGameplayScreen : Screen
     }
     private void OnDownloadQuetionRequestProcessed(string json, bool success)
     {
+        if (!success) return;
         InitializeData(json);
     }
     GameObject CoverObject;
@@ -175,7 +176,7 @@ public class TournamentGameplayScreen : Screen
     void ShowQuestion()
     {
         PlayAudio(timersound, true);
-        timerText.text = "10";
+        timerText.text = TimerValue.ToString();
         ResetAndRegisterTimerCallbcaks();
         timer.StartTimer();
         currentQuetion++;
@@ -257,6 +258,7 @@ public class TournamentGameplayScreen : Screen
     { }
     void OnTimerFinish()
     {
+        DeRegisterAnswerClick();
         SetAnswerBg(true,correctOptionIndex);
         if (myOptionIndex != correctOptionIndex) {
             SetAnswerBg(false, myOptionIndex);

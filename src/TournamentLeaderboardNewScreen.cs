@@ -108,6 +108,7 @@ public class TournamentLeaderBoardNewScreen : Screen
     } 
     private void OnTournamentRequestProcessed(string json, bool success)
     {        
+        if (!success) return;
         JsonTournamentLeaderBoardResponseData data = JsonUtility.FromJson<JsonTournamentLeaderBoardResponseData>(json);       
         PopulateCards(data);
     }
@@ -156,6 +157,11 @@ public class TournamentLeaderBoardNewScreen : Screen
     }
     private void OnCheckWalletRequestProcessed(string json, bool success)
     {
+        if (!success)
+        {
+            dialog.Show("Something went wrong. Please try again.");
+            return;
+        }
         JsonWalletCheckResponseData1 response = JsonUtility.FromJson<JsonWalletCheckResponseData1>(json);
         if (response.response.message == BALANCE_MESSAGE)
         {

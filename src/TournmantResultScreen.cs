@@ -66,6 +66,7 @@ public class TournamentResultScreen : Screen
     }
 
     private void OnTournamentRequestProcessed(string json, bool success) {
+        if (!success) return;
         var data = JsonUtility.FromJson<TournamentResultData>(json);
         PopulateCards(data); 
     }
@@ -76,6 +77,7 @@ public class TournamentResultScreen : Screen
     {
         
         resultCardContainer.DestroyAllChildren();
+        if (data.response.data.Count == 0) return;
 
         PlayerData myData = data.response.data[0];
 

@@ -18,6 +18,7 @@ public class LeaderboardQuizNotificationReferTests
                 + $"      GL{i + 1}Amount \"Rs.{new[] { 1250, 980, 760 }[i]}\"\n      GL{i + 1}Rank \"{i + 1}\"", screen);
         Assert.Matches("RankCard\\(Clone\\)\n        Rank \"4\"\n.*\n        Name \"Vikram\"\n        Amount \"Rs.540\"(.|\n)*Rank \"5\"\n.*\n        Name \"Anjali\"", screen);
         Assert.Contains("GlobalLeaderboard 200", run.Log);
+        TournamentTests.PlayFailing(run, "GlobalLeaderboard", GameRun.Relaunch + "click HomeScreen/Footer/LeaderBoard\nwait until /GlobalLeaderboard failed\n");
     }
 
     [Fact]
@@ -30,6 +31,7 @@ public class LeaderboardQuizNotificationReferTests
             + "        Type \"Tournament\"\n        Won \"Won Rs.50\"\n        Rank \"Rank #3\"\n      MyquizCard(Clone)\n        Kind \"Battle\"\n"
             + "        Name \"Quick Battle\"", screen);
         Assert.Contains("myquiz 200 {\"user_id\":25,\"language\":\"en\"}", run.Log);
+        TournamentTests.PlayFailing(run, "myquiz", GameRun.Relaunch + "click HomeScreen/Footer/MyQuiz\nwait until /myquiz failed\n");
     }
 
     [Fact]
@@ -44,6 +46,7 @@ public class LeaderboardQuizNotificationReferTests
         Assert.Contains("Title \"Lokxr gS\"\n        Text \"vkidk [kkrk rS;kj gSA\"\n        Date \"2024-01-01\"", shows[2]);
         Assert.Contains("Title \"vkius ipkl #i;s thrs\"\n        Text \"vki rhljs LFkku ij jgsA\"", shows[2]);
         Assert.Equal(2, Regex.Matches(run.Log, "notificationList 200 \\{\"user_id\":25\\}").Count);
+        TournamentTests.PlayFailing(run, "notificationList", GameRun.Relaunch + "click HomeScreen/NotificationBg\nwait until /notificationList failed\n");
     }
 
     [Fact]

@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Text;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -19,6 +20,21 @@ public class TournamentTests
         cards.Insert(0, card);
         card["timer"] = timer;
         return rooms.ToJsonString();
+    }
+
+    // Plays the script with the reply `name` missing: its request fails, and the game's log (stderr) shows no exception
+    // but the probes' (`select PATH ~` on a PATH that is there).
+    internal static string PlayFailing(GameRun run, string name, string script)
+    {
+        File.Delete(Path.Combine(run.DataDir, name + ".json"));
+        var player = run.Start(script);
+        var log = new StringBuilder();
+        player.Process.ErrorDataReceived += (s, e) => { lock (log) log.AppendLine(e.Data); };
+        var shown = player.Output.ReadToEnd();
+        player.Process.WaitForExit();
+        Assert.Contains($"/{name} failed", log.ToString());
+        Assert.DoesNotMatch("(?m)^Exception: (?!System.FormatException: The input string '~')", log.ToString());
+        return shown;
     }
 
     [Fact]
@@ -61,6 +77,12 @@ public class TournamentTests
         Assert.StartsWith("  AddCashScreen \"Add Cash\"", shows[2]);
         Assert.DoesNotContain("PaymentConfirmationScreen", shows[1]);
         Assert.DoesNotContain("JoinTournament", poor.Log);
+
+        // A failed wallet check starts no game: the battle stays on its leaderboard, the tournament says so.
+        var failed = PlayFailing(run, "joinGameWalletAmount", GameRun.Relaunch + "toggle HomeScreen/BattleTab on\nuntil HomeScreen/Content/BattleCard(Clone)\n"
+            + "click HomeScreen/Content/BattleCard(Clone)\nwait 1\nclick BattleLeaderboard/PlayButton\nwait until /joinGameWalletAmount failed\nclick BattleLeaderboard/Back\n"
+            + GameRun.Home + Entry + "click TournamentLeaderBoard/PlayButton\nshow until Message \"Something went wrong. Please try again.\"\n");
+        Assert.Contains("GenricDialogue\n    Message \"Something went wrong. Please try again.\"", failed);
     }
 
     [Fact]
@@ -69,10 +91,12 @@ public class TournamentTests
         using var run = new GameRun();
         run.Reply("TournamentRooms.json", Rooms(0, 5));
         // The first and third questions are answered with their first option (right, wrong) as soon as they show; the second
-        // one's time runs out, watched until the third shows (questions show at about 0, 9 and 18 s).
+        // one's time runs out, watched until the third shows, its first option clicked too late (questions show at about 0, 9
+        // and 18 s).
         const string answer = "click TournamentGamePlayScreen/OptionsContainer/AnsButton(Clone)\nshow\nwait 0.5\n";
         var screen = run.Play(GameRun.Login.Replace("English", "Hindi") + Entry + "click TournamentLeaderBoard/PlayButton\nuntil PaymentConfirmationScreen\nclick PaymentConfirmationScreen/PlayButton\n"
-            + "until TournamentGamePlayScreen/OptionsContainer/AnsButton(Clone)\n" + string.Concat(Enumerable.Repeat(answer, 8)) + "shows until QuetionCounter \"3/3\"\n"
+            + "until TournamentGamePlayScreen/OptionsContainer/AnsButton(Clone)\n" + string.Concat(Enumerable.Repeat(answer, 8)) + "shows until Set Ansewer bg.....2\n"
+            + "click TournamentGamePlayScreen/OptionsContainer/AnsButton(Clone)\nshows until QuetionCounter \"3/3\"\n"
             + string.Concat(Enumerable.Repeat(answer, 12)) + "until TournamentResultScreen/ResultCard(Clone)\nshow\nclick TournamentResultScreen/TorunamentReplayButton\nshow\n");
         var second = screen.Split("Canvas\n").Where(s => s.Contains("QuetionCounter \"2/3\"")).ToArray();
         Assert.Contains(second, s => s.Contains("<question_right_btn>"));
@@ -89,6 +113,10 @@ public class TournamentTests
         Assert.Contains("Rankvalue \"3\"\n    ScoreValue \"2\"\n    AmountValue \"50\"\n    ChanceLeft \"2\"\n    TorunamentReplayButton [button]", result);
         Assert.Matches("Name \"Priya\"(.|\n)*Name \"Amit\"(.|\n)*Name \"Rahul Sharma\"", result);
         Assert.Contains("\n  HomeScreen", result);
+
+        // Questions that fail to download leave the game behind its cover, without an exception.
+        PlayFailing(run, "TournamentQuestion", GameRun.Relaunch + Entry + "click TournamentLeaderBoard/PlayButton\nuntil PaymentConfirmationScreen\n"
+            + "click PaymentConfirmationScreen/PlayButton\nwait until /TournamentQuestion failed\n");
     }
 
     [Fact]
