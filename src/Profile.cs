@@ -156,7 +156,7 @@ public partial class Profile : Screen
     }
     catch (System.Exception e)
     {
-      Debug.LogException(e);
+      Debug.LogError(e);
     }
   }
 
@@ -174,7 +174,7 @@ public partial class Profile : Screen
     }
     catch (System.Exception e)
     {
-      Debug.LogException(e);
+      Debug.LogError(e);
     }
 
   }
