@@ -93,7 +93,7 @@ public class EngineRulesTests
         var profileScreen = GameObject.Find("Canvas").transform.Find("ProfileScreen");
         var ui = new ProfileUI(profileScreen);
         ui.UpdateProfile(new ProfileData { total_cash_amount = "3.14159", total_winning_amount = " n/a ", cash_bonus_amount = "2" }, new LoginData());
-        Assert.Equal("3.14", profileScreen.Find("TotalBalance", true).GetComponent<TMPro.TextMeshProUGUI>().text);
+        Assert.Equal("3.14", profileScreen.Find("TotalDepositamount", true).GetComponent<TMPro.TextMeshProUGUI>().text);
         Assert.Equal("n/a", profileScreen.Find("TotalWinningamount", true).GetComponent<TMPro.TextMeshProUGUI>().text);
     }
 
