@@ -13,17 +13,14 @@ public class AddCashTests
         var player = run.Start(GameRun.Login + "click HomeScreen/AddMoney\nwait 1\nclick AddCashScreen/Rs50Button\nshow\n"
             + "click AddCashScreen/Rs100Button\nshow\ntype AddCashScreen/EnterCouponCode BAD\nclick AddCashScreen/ApplyCode\nshow until Invalid coupon code.\n"
             + "click AddCashScreen/AddCashButton\nwait 2\n", more: true);
-        var log = "";
-        player.Process.ErrorDataReceived += (s, e) => log += e.Data + "\n";
         const string status = "statusText \"Coupon applied: Rs.10 off.\"";
-        var shown = "";
-        for (string line; !shown.Contains("Invalid coupon code.") && (line = player.Output.ReadLine()) != null;) shown += line + "\n";
+        var shown = player.ReadUntil("Invalid coupon code.");
         run.Reply("applyCouponCode.json", File.ReadAllText(Path.Combine(GameRun.Root, "stubs/Backend/data/applyCouponCode.json")));
         player.Send("click AddCashScreen/Rs500Button\ntype AddCashScreen/EnterCouponCode SAVE10\nclick AddCashScreen/ApplyCode\nshow until " + status + "\n", false);
-        for (string line; !shown.Contains(status) && (line = player.Output.ReadLine()) != null;) shown += line + "\n";
+        shown += player.ReadUntil(status);
         run.Reply("profile.json", File.ReadAllText(Path.Combine(run.DataDir, "profile.json")).Replace("50.456", "150"));
         player.Send("click AddCashScreen/AddCashButton\nshow until CurrentBalanceAmount \"180.5\"\n", false);
-        for (string line; !shown.Contains("CurrentBalanceAmount \"180.5\"") && (line = player.Output.ReadLine()) != null;) shown += line + "\n";
+        shown += player.ReadUntil("CurrentBalanceAmount \"180.5\"");
         // A failed coupon request keeps the applied coupon; a payment of decimals still posts its update.
         File.Delete(Path.Combine(run.DataDir, "applyCouponCode.json"));
         player.Send("click AddCashScreen/ApplyCode\nwait until applyCouponCode failed\ntype AddCashScreen/AmountToAdd 99.5\n"
@@ -38,7 +35,7 @@ public class AddCashTests
         Assert.Contains("CurrentBalanceAmount \"180.5\"", shows[5]);
         Assert.Equal(2, Regex.Matches(run.Log, "updateTransactions").Count);
         Assert.Contains("updateTransactions 200 {\"user_id\":25,\"order_id\":\"2512345\",\"txn_amount\":\"99.5\"", run.Log);
-        Assert.DoesNotContain("NullReferenceException", log);
+        Assert.DoesNotContain("NullReferenceException", player.Log);
         Assert.Matches("\"coupon_code\":\"BAD\".*\n.*/profile 200(.|\n)*applyCouponCode 200 .*\"coupon_code\":\"SAVE10\"(.|\n)*"
             + "updateTransactions 200 \\{\"user_id\":25,\"order_id\":\"2512345\",\"txn_amount\":\"500\",.*\"coupon_id\":3,\"discount_amount\":10(.|\n)*/profile 200", run.Log);
     }

@@ -5,6 +5,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
 using System.Threading;
 
 // Runs the game as a person starts it: the backend stand-in serving a copy of the sample data (with the test's own
@@ -96,6 +97,7 @@ public sealed class PlayerProcess
     public readonly TextReader Output;
     readonly BlockingCollection<string> printed = new BlockingCollection<string>(), script = new BlockingCollection<string>();
     readonly SemaphoreSlim probed = new SemaphoreSlim(0);
+    readonly StringBuilder log = new StringBuilder();
     volatile string probe, sought;
     volatile bool missing, found, keepAll, handOn, ended;
 
@@ -103,10 +105,28 @@ public sealed class PlayerProcess
     {
         Process = process;
         Output = new LineReader(printed);
-        process.ErrorDataReceived += (s, e) => Seek(e.Data); // the game's log
+        process.ErrorDataReceived += (s, e) =>
+        {
+            lock (log) log.AppendLine(e.Data);
+            Seek(e.Data);
+        };
         process.BeginErrorReadLine();
         new Thread(Read) { IsBackground = true }.Start();
         new Thread(Feed) { IsBackground = true }.Start();
+    }
+
+    // The game's log (stderr) so far.
+    public string Log
+    {
+        get { lock (log) return log.ToString(); }
+    }
+
+    // What the player prints from here until it holds TEXT, or its output ends.
+    public string ReadUntil(string text)
+    {
+        var shown = "";
+        for (string line; !shown.Contains(text) && (line = Output.ReadLine()) != null;) shown += line + "\n";
+        return shown;
     }
 
     // Sends more of the script; `last` closes the player's input after it.

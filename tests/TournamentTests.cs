@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Text;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -28,12 +27,10 @@ public class TournamentTests
     {
         File.Delete(Path.Combine(run.DataDir, name + ".json"));
         var player = run.Start(script);
-        var log = new StringBuilder();
-        player.Process.ErrorDataReceived += (s, e) => { lock (log) log.AppendLine(e.Data); };
         var shown = player.Output.ReadToEnd();
         player.Process.WaitForExit();
-        Assert.Contains($"/{name} failed", log.ToString());
-        Assert.DoesNotMatch("(?m)^Exception: (?!System.FormatException: The input string '~')", log.ToString());
+        Assert.Contains($"/{name} failed", player.Log);
+        Assert.DoesNotMatch("(?m)^Exception: (?!System.FormatException: The input string '~')", player.Log);
         return shown;
     }
 

@@ -27,13 +27,13 @@ public class WithdrawTests
             + "click WithdrawMoney/submitbutton\nshow\nclick GenricDialogue/Hide\npick " + picture + "\nclick WithdrawMoney/uploadpanimagebutton\n"
             + "type WithdrawMoney/NameField RAHUL SHARMA\ntype WithdrawMoney/DOBField 1995-04-12\ntype WithdrawMoney/PanField ABCDE1234F\nshow\nclick WithdrawMoney/submitbutton\nshow until " + failed + "\n", more: true);
         // The PAN upload fails, then goes through; the bank details fail, are refused, then accepted.
-        var screen = ReadUntil(freshPlayer, failed);
+        var screen = freshPlayer.ReadUntil(failed);
         File.Copy(Path.Combine(GameRun.Root, "stubs/Backend/data/verifyPanDetailnew.json"), Path.Combine(fresh.DataDir, "verifyPanDetailnew.json"));
         freshPlayer.Send("click GenricDialogue/Hide\nclick WithdrawMoney/submitbutton\nshow\nwait 1\nclick WithdrawMoney/RecheckPAN\nuntil pancardtoupload\n");
-        var panScreen = ReadUntil(panPlayer, failed);
+        var panScreen = panPlayer.ReadUntil(failed);
         pan.Reply("verifyBankDetail.json", "{\"response\":{\"status\":false,\"message\":\"Invalid IFSC code.\"}}");
         panPlayer.Send("click GenricDialogue/Hide\nclick WithdrawMoney/submitbuttonbank\nshow until " + refused + "\n", false);
-        panScreen += ReadUntil(panPlayer, refused);
+        panScreen += panPlayer.ReadUntil(refused);
         pan.Reply("verifyBankDetail.json", File.ReadAllText(Path.Combine(GameRun.Root, "stubs/Backend/data/verifyBankDetail.json")));
         panPlayer.Send("click GenricDialogue/Hide\nclick WithdrawMoney/submitbuttonbank\nuntil accountunderreview\nwait 1\nshow\n");
         screen += freshPlayer.Output.ReadToEnd();
@@ -62,12 +62,5 @@ public class WithdrawTests
         Assert.Contains("banknametext \"State Bank of India\"\n    accountnumbertext \"XXXXXX7890\"\n    winningamount \"20.5\"", screen);
         Assert.Contains("addWithdrawRequest 200 {\"user_id\":25,\"withdraw_amount\":\"150\",\"type\":\"Bank\"}", bank.Log);
         Assert.Contains("Message \"Withdraw request submitted.\"", screen);
-    }
-
-    static string ReadUntil(PlayerProcess player, string text)
-    {
-        var shown = "";
-        for (string line; !shown.Contains(text) && (line = player.Output.ReadLine()) != null;) shown += line + "\n";
-        return shown;
     }
 }
