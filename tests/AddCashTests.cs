@@ -2,7 +2,7 @@ using System.IO;
 using System.Text.RegularExpressions;
 using Xunit;
 
-// Job 13: add cash: the amount buttons, the coupon, the payment page and the transaction with the balance refresh.
+// Add cash: the amount buttons, the coupon, the payment page and the transaction with the balance refresh.
 public class AddCashTests
 {
     [Fact]

@@ -8,7 +8,7 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using Xunit;
 
-// Job 12: two players over the Photon relay find each other for the same battle, swap profiles, play every
+// Two players over the Photon relay find each other for the same battle, swap profiles, play every
 // question with their answers crossing over and both reach the result screen with the same scores, mirrored; then
 // one searches on from the result screen and the other, still connected, joins that room at once for a second battle,
 // in which she lets the first question time out and clicks after it; then a third, whose questions fail to download.

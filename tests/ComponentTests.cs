@@ -6,7 +6,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
-// Job 23: components that no screen places in the main scene, built in code as a scene would hold them and run by
+// Components that no screen places in the main scene, built in code as a scene would hold them and run by
 // the engine's frames in this process.
 [Collection("engine")]
 public class ComponentTests

@@ -2,7 +2,7 @@ using System.IO;
 using System.Text.RegularExpressions;
 using Xunit;
 
-// Job 7: the home screen, its buttons and the in-app update.
+// The home screen, its buttons and the in-app update.
 public class HomeTests
 {
     [Fact]

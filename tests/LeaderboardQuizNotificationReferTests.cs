@@ -1,7 +1,7 @@
 using System.Text.RegularExpressions;
 using Xunit;
 
-// Jobs 14 to 17: the global leaderboard, my quiz, the notifications in English and Hindi, refer & earn.
+// The global leaderboard, my quiz, the notifications in English and Hindi, refer & earn.
 public class LeaderboardQuizNotificationReferTests
 {
     [Fact]

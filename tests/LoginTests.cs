@@ -2,7 +2,7 @@ using System.IO;
 using System.Text.RegularExpressions;
 using Xunit;
 
-// Jobs 3 to 6: login by phone number, registration, the OTP and the saved login.
+// Login by phone number, registration, the OTP and the saved login.
 public class LoginTests
 {
     static readonly string Start = GameRun.Login.Split("type")[0], ToOtp = GameRun.Login.Split("type OTPScreen")[0];

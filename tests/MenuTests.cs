@@ -2,7 +2,7 @@ using System.IO;
 using System.Text.RegularExpressions;
 using Xunit;
 
-// Job 18: the menu, its pages, the settings, the language change and signing out.
+// The menu, its pages, the settings, the language change and signing out.
 public class MenuTests
 {
     [Fact]

@@ -2,7 +2,7 @@ using System.IO;
 using StbImageWriteSharp;
 using Xunit;
 
-// Jobs 19, 20 and 21: the profile, updating it and the transactions.
+// The profile, updating it and the transactions.
 public class ProfileTests
 {
     const string OpenProfile = "click HomeScreen/PlayerPic\nwait 1\n";

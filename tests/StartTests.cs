@@ -1,7 +1,7 @@
 using System.IO;
 using Xunit;
 
-// Jobs 1 and 2: the splash, the version check and the language selection.
+// The splash, the version check and the language selection.
 public class StartTests
 {
     [Fact]

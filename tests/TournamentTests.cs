@@ -4,7 +4,7 @@ using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using Xunit;
 
-// Jobs 8 to 11: tournament entry, the wallet check, the tournament game and the battle leaderboard.
+// Tournament entry, the wallet check, the tournament game and the battle leaderboard.
 public class TournamentTests
 {
     const string Entry = "click HomeScreen/Content/TournamentCard(Clone)/EntryFreeBtn\nwait 1\n";

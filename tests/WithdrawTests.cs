@@ -2,7 +2,7 @@ using System.IO;
 using System.Text.RegularExpressions;
 using Xunit;
 
-// Job 22: withdrawing, from the email, PAN and bank checks to the withdraw request.
+// Withdrawing, from the email, PAN and bank checks to the withdraw request.
 public class WithdrawTests
 {
     const string Open = GameRun.Login + "click HomeScreen/PlayerPic\nclick ProfileScreen/Withdraw\n";
