@@ -40,7 +40,7 @@ public class InSufficientBalanceScreen : Screen
             OnClickAddCash();
         });
     }
-    public InSufficientBalanceScreen(UnityEngine.Transform screenContainer, WalletCheckData1 data, TournamentCard tournamentCard) : base(screenContainer)
+    public InSufficientBalanceScreen(UnityEngine.Transform screenContainer, TournamentWalletCheckData data, TournamentCard tournamentCard) : base(screenContainer)
     {
         screen.transform.Find("EntryFeeAmount", true).GetComponent<TextMeshProUGUI>().text = "Rs." + tournamentCard.CardData.TournamentCardData.entry_fee.ToString();
         screen.transform.Find("ToPayAmount", true).GetComponent<TextMeshProUGUI>().text = "Rs." + data.toPay;

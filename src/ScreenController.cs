@@ -269,8 +269,8 @@ public class ScreenController : MonoBehaviour
     void ShowTournamentLeaderBoardNewScreen(TournamentCard card, bool showWinning)
     {
         TournamentLeaderBoardNewScreen screen = new TournamentLeaderBoardNewScreen(transform, card, showWinning);
-        screen.OnInsufficientBalanceTournament = ShowInsufficientBalanceScreen1;
-        screen.OnSufficientBalanceTournament = () => { ShowSufficientBalanceScreen1(card); };
+        screen.OnInsufficientBalanceTournament = ShowInsufficientBalanceScreenTournament;
+        screen.OnSufficientBalanceTournament = () => { ShowSufficientBalanceScreenTournament(card); };
         screen.OnClickMore = () => { ShowMenuScreen(); };
         screen.OnClickWallet = () => { ShowAddMoneyScreen(); };
         screen.OnClickBackButton = () => { ShowHomeScreen(); };
@@ -292,7 +292,7 @@ public class ScreenController : MonoBehaviour
         ShowOverCurrentScreen(screen);
     }
     
-    void ShowInsufficientBalanceScreen1(WalletCheckData1 data)
+    void ShowInsufficientBalanceScreenTournament(TournamentWalletCheckData data)
     {
         InSufficientBalanceScreen screen = new InSufficientBalanceScreen(transform, data, tounamentCard);
 
@@ -320,7 +320,7 @@ public class ScreenController : MonoBehaviour
         ShowOverCurrentScreen(screen);
     }
     
-    void ShowSufficientBalanceScreen1(TournamentCard tournamentCard)
+    void ShowSufficientBalanceScreenTournament(TournamentCard tournamentCard)
     {
         SufficientBalanceScreen screen =
             new SufficientBalanceScreen(transform, tournamentCard.CardData.TournamentCardData);

@@ -28,7 +28,7 @@ public class TournamentLeaderBoardNewScreen : Screen
             return DataContainer.LoginResponse;
         }
     }
-    readonly string CHECK1_WALLET_URL = "https://quiz.example/dev_quiz/WebServices/joinGameWalletAmount";
+    readonly string CHECK_WALLET_URL = "https://quiz.example/dev_quiz/WebServices/joinGameWalletAmount";
     readonly string TOURNAMENT_LEADERBOARD_URL = "https://quiz.example/dev_quiz/WebServices/TournamentLeaderboard";
 
     private const string BALANCE_MESSAGE = "Insufficient Balance";
@@ -42,7 +42,7 @@ public class TournamentLeaderBoardNewScreen : Screen
     GameObject randPrizePrefab;
     public System.Action OnClickMore = delegate { };
     public System.Action OnClickWallet = delegate { };
-    public System.Action<WalletCheckData1> OnInsufficientBalanceTournament = delegate { };
+    public System.Action<TournamentWalletCheckData> OnInsufficientBalanceTournament = delegate { };
     public System.Action OnSufficientBalanceTournament = delegate { };
 
     Dialog dialog;
@@ -152,8 +152,8 @@ public class TournamentLeaderBoardNewScreen : Screen
     {
         Debug.Log("attempts" + card.CardData.TournamentCardData.attempt_left);
         if (!playWithButton.interactable) return;
-        CheckWalletForm1 form = new CheckWalletForm1(data.response.data.user_id.ToString(), null, card.CardData.TournamentCardData.id.ToString());
-        webRequestHandler.Post(CHECK1_WALLET_URL, JsonUtility.ToJson(form), OnCheckWalletRequestProcessed);
+        TournamentCheckWalletForm form = new TournamentCheckWalletForm(data.response.data.user_id.ToString(), null, card.CardData.TournamentCardData.id.ToString());
+        webRequestHandler.Post(CHECK_WALLET_URL, JsonUtility.ToJson(form), OnCheckWalletRequestProcessed);
     }
     private void OnCheckWalletRequestProcessed(string json, bool success)
     {
@@ -162,7 +162,7 @@ public class TournamentLeaderBoardNewScreen : Screen
             dialog.Show("Something went wrong. Please try again.");
             return;
         }
-        JsonWalletCheckResponseData1 response = JsonUtility.FromJson<JsonWalletCheckResponseData1>(json);
+        JsonTournamentWalletCheckResponseData response = JsonUtility.FromJson<JsonTournamentWalletCheckResponseData>(json);
         if (response.response.message == BALANCE_MESSAGE)
         {
             OnInsufficientBalanceTournament.Invoke(response.response.data);
@@ -192,13 +192,13 @@ public class TournamentLeaderBoardNewScreen : Screen
     
 }
 
-public class CheckWalletForm1
+public class TournamentCheckWalletForm
 {
     public string user_id;
     public string battle_id;
     public string tournament_id;
 
-    public CheckWalletForm1(string user_id, string battle_id , string tournament_id)
+    public TournamentCheckWalletForm(string user_id, string battle_id , string tournament_id)
     {
         this.user_id = user_id;
         this.battle_id = battle_id;
@@ -206,20 +206,20 @@ public class CheckWalletForm1
     }
 }
 [System.Serializable]
-public class JsonWalletCheckResponseData1
+public class JsonTournamentWalletCheckResponseData
 {
-    public WalletCheckResponse1 response;
+    public TournamentWalletCheckResponse response;
 }
 [System.Serializable]
-public class WalletCheckResponse1
+public class TournamentWalletCheckResponse
 {
     public bool status;
     public int code;
     public string message;
-    public WalletCheckData1 data;
+    public TournamentWalletCheckData data;
 }
 [System.Serializable]
-public class WalletCheckData1
+public class TournamentWalletCheckData
 {
     public string toPay;
 }
