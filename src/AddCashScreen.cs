@@ -41,12 +41,12 @@ public class AddCashScreen : Screen
         rs500Button.onClick.RemoveAllListeners();
         rs500Button.onClick.AddListener(() => addAmount.text = "500");
 
-        double profile1 = System.Convert.ToDouble(profileData.total_cash_amount);
-        double profile2 = System.Convert.ToDouble(profileData.total_winning_amount);
-        double profile3 = System.Convert.ToDouble(profileData.cash_bonus_amount);
+        double cashBalance = System.Convert.ToDouble(profileData.total_cash_amount);
+        double winBalance = System.Convert.ToDouble(profileData.total_winning_amount);
+        double bonus = System.Convert.ToDouble(profileData.cash_bonus_amount);
 
         currentBalance = screen.transform.Find("CurrentBalanceAmount", true).GetComponent<TextMeshProUGUI>();
-        currentBalance.text = (profile1 + profile2 + profile3).ToString();
+        currentBalance.text = (cashBalance + winBalance + bonus).ToString();
 
 
         TMP_InputField codeField = screen.transform.Find("EnterCouponCode", true).GetComponent<TMP_InputField>();

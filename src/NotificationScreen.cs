@@ -14,7 +14,7 @@ public class NotificationScreen : Screen{
     private LoginData loginData => DataContainer.LoginResponse.response.data;
     private readonly string NOTIFICATION_URL = "https://quiz.example/dev_quiz/WebServices/notificationList";
    
-    private NotificationCardScript NewScript => UnityEngine.Object.Instantiate(notificationPrefab, cardsContainer).GetComponent<NotificationCardScript>();
+    private NotificationCardScript NewCard => UnityEngine.Object.Instantiate(notificationPrefab, cardsContainer).GetComponent<NotificationCardScript>();
 
 
     public NotificationScreen(Transform screenContainer) : base(screenContainer) {
@@ -46,9 +46,9 @@ public class NotificationScreen : Screen{
         {
             cardsContainer.DestroyAllChildren();
             if (!IsHindi)
-                data.response.data.english_data.ForEach(x => NewScript.SetData(x));
+                data.response.data.english_data.ForEach(x => NewCard.SetData(x));
             else
-                data.response.data.hindi_data.ForEach(x => NewScript.SetData(x));
+                data.response.data.hindi_data.ForEach(x => NewCard.SetData(x));
         }
 
     }

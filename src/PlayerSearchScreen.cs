@@ -54,9 +54,9 @@ public class PlayerSearchScreen : Screen, IOnEventCallback, IInRoomCallbacks
   /// </summary>
   private void OnRecieveResponse(string json, bool success)
   {
-    ProfileResponceData aa = JsonUtility.FromJson<ProfileResponceData>(json);
-    profileData = aa.response.data;
-    string profilePic = aa.response.data.image;
+    ProfileResponceData profileResponse = JsonUtility.FromJson<ProfileResponceData>(json);
+    profileData = profileResponse.response.data;
+    string profilePic = profileResponse.response.data.image;
 
     webRequestHandler.DownloadImage(profilePic, OnDownloadComplete);
     if (allPlayersJoined)
@@ -70,7 +70,7 @@ public class PlayerSearchScreen : Screen, IOnEventCallback, IInRoomCallbacks
     player1Image.sprite = sprite;
   }
 
-  private void OnDownloadComplete1(Sprite sprite)
+  private void OnOpponentDownloadComplete(Sprite sprite)
   {
     player2Image.sprite = sprite;
   }
@@ -80,8 +80,8 @@ public class PlayerSearchScreen : Screen, IOnEventCallback, IInRoomCallbacks
     try
     {
       // The profile request is keyed by user id, app version code and the login language.
-      ProfilePicData data1 = new ProfilePicData(FormType.Profile, data.response.data.user_id.ToString(), WebRequestHandler.GetVersionCode(), data.response.data.language);
-      webRequestHandler.Post(PROFILE_URL, JsonUtility.ToJson(data1), OnRecieveResponse);
+      ProfilePicData profilePicData = new ProfilePicData(FormType.Profile, data.response.data.user_id.ToString(), WebRequestHandler.GetVersionCode(), data.response.data.language);
+      webRequestHandler.Post(PROFILE_URL, JsonUtility.ToJson(profilePicData), OnRecieveResponse);
     }
     catch (Exception e)
     {
@@ -149,7 +149,7 @@ public class PlayerSearchScreen : Screen, IOnEventCallback, IInRoomCallbacks
         // Stored statically so the gameplay screen can show the opponent once the match starts.
         GamePlayScreen.OpponentData = JsonUtility.FromJson<ProfileData>(opponentData.Json);
         player2Name.text = GamePlayScreen.OpponentData.name;
-        webRequestHandler.DownloadImage(GamePlayScreen.OpponentData.image, OnDownloadComplete1);
+        webRequestHandler.DownloadImage(GamePlayScreen.OpponentData.image, OnOpponentDownloadComplete);
         PhotonNetwork.RemoveCallbackTarget(this);
 
         break;

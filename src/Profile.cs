@@ -146,13 +146,13 @@ public partial class Profile : Screen
     if (!success) return;
     try
     {
-      ProfileResponceData aa = JsonUtility.FromJson<ProfileResponceData>(json);
+      ProfileResponceData profileResponse = JsonUtility.FromJson<ProfileResponceData>(json);
 
-      string profilePic = aa.response.data.image;
+      string profilePic = profileResponse.response.data.image;
       webRequestHandler.DownloadImage(profilePic, OnDownloadComplete);
       // Balances come from the fresh profile response; name, phone and email come from the login
       // data.
-      profileUI.UpdateProfile(aa.response.data, data.response.data);
+      profileUI.UpdateProfile(profileResponse.response.data, data.response.data);
     }
     catch (System.Exception e)
     {
@@ -169,8 +169,8 @@ public partial class Profile : Screen
   {
     try
     {
-      ProfilePicData data1 = new ProfilePicData(FormType.Profile, data.response.data.user_id.ToString(), WebRequestHandler.GetVersionCode(), data.response.data.language);
-      webRequestHandler.Post(PROFILE_URL, JsonUtility.ToJson(data1), OnRecieveResponse);
+      ProfilePicData profilePicData = new ProfilePicData(FormType.Profile, data.response.data.user_id.ToString(), WebRequestHandler.GetVersionCode(), data.response.data.language);
+      webRequestHandler.Post(PROFILE_URL, JsonUtility.ToJson(profilePicData), OnRecieveResponse);
     }
     catch (System.Exception e)
     {

@@ -153,18 +153,18 @@ public class ProfileUI
   {
     playerName.text = loginData.full_name;
     phone.text = loginData.phone;
-    float val, win, bonus;
+    float cash, win, bonus;
     // The total is cash + winnings + bonus, as on the home screen. Text that does not parse as a number
     // is shown trimmed as sent; a null string would throw here.
-    totalbalance.text = float.TryParse(data.total_cash_amount, out val) && float.TryParse(data.total_winning_amount, out win) && float.TryParse(data.cash_bonus_amount, out bonus)
-      ? RoundToTwo(val + win + bonus) : data.total_cash_amount.Trim();
-    float val1;
-    totalWinAmount.text = float.TryParse(data.total_winning_amount, out val1)? RoundToTwo(val1):data.total_winning_amount.Trim();
-    float val2;
+    totalbalance.text = float.TryParse(data.total_cash_amount, out cash) && float.TryParse(data.total_winning_amount, out win) && float.TryParse(data.cash_bonus_amount, out bonus)
+      ? RoundToTwo(cash + win + bonus) : data.total_cash_amount.Trim();
+    float winnings;
+    totalWinAmount.text = float.TryParse(data.total_winning_amount, out winnings)? RoundToTwo(winnings):data.total_winning_amount.Trim();
+    float deposit;
     // The deposited amount is the cash balance, total_cash_amount.
-    depositAmount.text = float.TryParse(data.total_cash_amount, out val2)? RoundToTwo(val2):data.total_cash_amount.Trim();
-    float val3;
-    bonusCash.text = float.TryParse(data.cash_bonus_amount, out val3)? RoundToTwo(val3):data.cash_bonus_amount.Trim();
+    depositAmount.text = float.TryParse(data.total_cash_amount, out deposit)? RoundToTwo(deposit):data.total_cash_amount.Trim();
+    float cashBonus;
+    bonusCash.text = float.TryParse(data.cash_bonus_amount, out cashBonus)? RoundToTwo(cashBonus):data.cash_bonus_amount.Trim();
     email.text = loginData.email;
     mobile.text = loginData.phone;
   }

@@ -92,7 +92,7 @@ public class TournamentLeaderBoardNewScreen : Screen
         }
 
         playWithButton.interactable = card.CardData.TournamentCardData.attempt_left > 0;
-        WithdrawUIEvents();
+        RegisterUIEvents();
         FetchTournamentResultData();
     }
 
@@ -173,7 +173,7 @@ public class TournamentLeaderBoardNewScreen : Screen
         }
     }
 
-    void WithdrawUIEvents() {
+    void RegisterUIEvents() {
         winningTab.onValueChanged.AddListener((isON) => {
             winningList.gameObject.SetActive(isON);
         });

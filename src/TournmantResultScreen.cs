@@ -151,9 +151,9 @@ public class PlayerData : IComparable<PlayerData> {
     public int attempts;
 
     public int CompareTo(PlayerData other) {
-        int number1 = int.Parse(this.rank);
-        int number2 = int.Parse(other.rank);
-        return number1 - number2;
+        int myRank = int.Parse(this.rank);
+        int otherRank = int.Parse(other.rank);
+        return myRank - otherRank;
     }
 
 }

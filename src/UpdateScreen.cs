@@ -125,7 +125,7 @@ class UpdateScreen
         ErrorPage.SetActive(true);
     }
 
-    void InstallMethod1()
+    void InstallWithFileProvider()
     {
         try
         {
@@ -158,7 +158,7 @@ class UpdateScreen
 
     }
 
-    void InstallMethod2()
+    void InstallWithPackageInstaller()
     {    
         try
         {
@@ -206,7 +206,7 @@ class UpdateScreen
 
                 try
                 {
-                    InstallMethod1();
+                    InstallWithFileProvider();
                     Debug.LogError("Success");
                 }
                 catch (System.Exception e)

@@ -297,8 +297,8 @@ public class TournamentScreenData : ScreenData
 
         foreach (var item in data)
         {
-            var item1 = new CardData(item);
-            cards.Add(item1);
+            var cardData = new CardData(item);
+            cards.Add(cardData);
         }
     }
 }
