@@ -14,7 +14,7 @@ public class Answer : CustomNetwrokData, IComparable<Answer>
     public int ResponsTimeInMillis { get; private set; }
     public Option SelectedOption { get; private set; }
 
-    public override int CustomDataCode => 2;
+    public override int CustomDataCode => (int)global::CustomDataCode.Answer;
     public int CompareTo(Answer other)
     {
         int optionValue = SelectedOption.CompareTo(other.SelectedOption);

@@ -69,7 +69,7 @@ public class GamePlayScreen : Screen, IOnEventCallback {
                 .GetComponent<Image> ();
             oppProfile = screen.transform.Find ("BattleOpponentProfilePic", true)
                 .GetComponent<Image> ();
-            language = PlayerPrefs.GetString ("Language Key", "English");
+            language = PlayerPrefs.GetString (LanguageSelectionScreen.LANGUAGE_KEY, LanguageSelectionScreen.LANGUAGE_ENGLISH);
             this.card = card;
             this.data = data;
             var result = TryTimer ();
@@ -311,9 +311,9 @@ public class GamePlayScreen : Screen, IOnEventCallback {
 
       private void SetLanguageSpecificTextOnUI (TextMeshProUGUI textUI,
           string text) {
-            if (language == "English") {
+            if (language == LanguageSelectionScreen.LANGUAGE_ENGLISH) {
                   textUI.text = text;
-            } else if (language == "Hindi") {
+            } else if (language == LanguageSelectionScreen.LANGUAGE_HINDI) {
                   textUI.text =
                       UnicodeToKrutidev.UnicodeToKrutiDev (text);
             }
@@ -349,12 +349,12 @@ public class GamePlayScreen : Screen, IOnEventCallback {
       }
 
       private void HandleCustomData (CustomNetwrokData customeData) {
-            switch (customeData.CustomDataCode) {
-                  case 1:
+            switch ((CustomDataCode) customeData.CustomDataCode) {
+                  case CustomDataCode.QuetionData:
                         var data = (NetworkQuetionData) customeData;
                         InitializeData (data.Json);
                         break;
-                  case 2:
+                  case CustomDataCode.Answer:
                         var answer = (Answer) customeData;
                         resultEvaluator.SetOpponentAnswer (answer);
                         resultEvaluator.Evaluate ();

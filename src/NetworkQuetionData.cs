@@ -7,7 +7,7 @@ public class NetworkQuetionData : CustomNetwrokData
     {
     }
 
-    public override int CustomDataCode => 1;
+    public override int CustomDataCode => (int)global::CustomDataCode.QuetionData;
 
  
 }

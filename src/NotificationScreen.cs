@@ -19,7 +19,7 @@ public class NotificationScreen : Screen{
 
     public NotificationScreen(Transform screenContainer) : base(screenContainer) {
 
-        IsHindi = PlayerPrefs.GetString("Language Key", "English") != "English";
+        IsHindi = PlayerPrefs.GetString(LanguageSelectionScreen.LANGUAGE_KEY, LanguageSelectionScreen.LANGUAGE_ENGLISH) != LanguageSelectionScreen.LANGUAGE_ENGLISH;
         notificationPrefab = Resources.Load<GameObject>("NotificationCard");
         cardsContainer = screen.transform.Find("CardsContainer", true);
         NotificationData();

@@ -209,5 +209,5 @@ public class NetworkProfileData : CustomNetwrokData
   /// <summary>
   /// Must match CustomDataCode.OpponentData for HandleCustomData to pick it up.
   /// </summary>
-  public override int CustomDataCode => 3;
+  public override int CustomDataCode => (int)global::CustomDataCode.OpponentData;
 }

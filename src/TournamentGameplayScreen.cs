@@ -60,7 +60,7 @@ public class TournamentGameplayScreen : Screen
         wrongsound = Resources.Load<AudioClip>("wrongsound");        
         tournamentProfilePic  = screen.transform.Find("TournamentProfilePic",true).GetComponent<Image>();
         LoadProfile();
-        language = PlayerPrefs.GetString("Language Key", "English");
+        language = PlayerPrefs.GetString(LanguageSelectionScreen.LANGUAGE_KEY, LanguageSelectionScreen.LANGUAGE_ENGLISH);
         this.card = card;
         bool success = TryTimer();
         Debug.LogError("Setting timer value result: " + success + ": value of time is " + TimerValue);
@@ -224,9 +224,9 @@ public class TournamentGameplayScreen : Screen
     }
 
     private void SetLanguageSpecificTextOnUI(TextMeshProUGUI textUI, string text){
-        if(language == "English"){
+        if(language == LanguageSelectionScreen.LANGUAGE_ENGLISH){
             textUI.text = text;
-        }else if(language == "Hindi"){
+        }else if(language == LanguageSelectionScreen.LANGUAGE_HINDI){
             textUI.text = UnicodeToKrutidev.UnicodeToKrutiDev(text);
         }
     } 

@@ -81,9 +81,9 @@ public class Data
     public List<QuestionData> GetQuestionsList()
     {
         var _lang = english_data;
-        var lang_key = PlayerPrefs.GetString("Language Key", "English");
+        var lang_key = PlayerPrefs.GetString(LanguageSelectionScreen.LANGUAGE_KEY, LanguageSelectionScreen.LANGUAGE_ENGLISH);
         // Any stored value other than "Hindi", including none, selects the English list.
-        if (lang_key == "Hindi")
+        if (lang_key == LanguageSelectionScreen.LANGUAGE_HINDI)
             _lang = hindi_data;
 
 
