@@ -132,7 +132,7 @@ public class AddCashScreen : Screen
     }
     void OnClickApplyCodeButton()
     {
-        ApplyCouponForm applyCouponForm = new ApplyCouponForm(loginData.user_id.ToString(), couponCode, loginData.language, order_id.ToString());
+        ApplyCouponForm applyCouponForm = new ApplyCouponForm(loginData.user_id.ToString(), couponCode, loginData.language, order_id);
         webRequestHandler.Post(COUPON_CODE_URL, JsonUtility.ToJson(applyCouponForm), OnApplyCodeProcessed);
     }
 

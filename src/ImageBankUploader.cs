@@ -20,8 +20,7 @@ public class ImageBankUploader : MonoBehaviour
     public static ImageBankUploader Initialize()
     {
         GameObject gameObject = new GameObject("ImageBankUploader");
-        ImageBankUploader uploader = gameObject.AddComponent<ImageBankUploader>();
-        return uploader;
+        return gameObject.AddComponent<ImageBankUploader>();
     }
 
     public ImageBankUploader SetUrl(string serverUrl)

@@ -39,9 +39,9 @@ public class MenuScreen : Screen {
         tAndC = screen.transform.Find("T&C", true).GetComponent<Button>();
         privacy = screen.transform.Find("Privacy", true).GetComponent<Button>();
         rules = screen.transform.Find("Rules", true).GetComponent<Button>();
-        playerName = screen.transform.Find("PlayerName", true).GetComponent<TextMeshProUGUI>(); ;
-        mobile = screen.transform.Find("Mobile", true).GetComponent<TextMeshProUGUI>(); ;
-        version = screen.transform.Find("Version", true).GetComponent<TextMeshProUGUI>(); ;
+        playerName = screen.transform.Find("PlayerName", true).GetComponent<TextMeshProUGUI>();
+        mobile = screen.transform.Find("Mobile", true).GetComponent<TextMeshProUGUI>();
+        version = screen.transform.Find("Version", true).GetComponent<TextMeshProUGUI>();
 
         version.text = "Version 1." + Application.version;
         playerName.text = DataContainer.LoginResponse.response.data.full_name;

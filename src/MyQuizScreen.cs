@@ -13,8 +13,6 @@ public class MyQuizScreen : Screen {
     public Action newBack = () => { };
 
     public MyQuizScreen(Transform screenContainer) : base(screenContainer) {
-        string id = data.response.data.user_id.ToString();
-        string lang = data.response.data.ToString();
         myQuizPrefab = Resources.Load<GameObject>("MyquizCard");
         cardsContainer = screen.transform.Find("CardsContainer", true);
         screen.transform.Find("Back", true).GetComponent<Button>().onClick.AddListener(() =>

@@ -5,6 +5,5 @@ public class NetworkManager : MonoBehaviourPunCallbacks
     public override void OnEnable()
     {
         base.OnEnable();
-       bool isConnect = (PhotonNetwork.IsConnected == false);
      }
 }

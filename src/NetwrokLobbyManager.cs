@@ -45,9 +45,9 @@ public class NetwrokLobbyManager : MonoBehaviourPunCallbacks
 
     private void RegisterCustomType()
     {
-        PhotonPeer.RegisterType(typeof(NetworkQuetionData), (byte)255, SerializeCustomData, DeSerializeCustomData);
-        PhotonPeer.RegisterType(typeof(Answer), (byte)254, SerializeCustomData, DeSerializeCustomData);
-        PhotonPeer.RegisterType(typeof(NetworkProfileData), (byte)253, SerializeCustomData, DeSerializeCustomData);
+        PhotonPeer.RegisterType(typeof(NetworkQuetionData), 255, SerializeCustomData, DeSerializeCustomData);
+        PhotonPeer.RegisterType(typeof(Answer), 254, SerializeCustomData, DeSerializeCustomData);
+        PhotonPeer.RegisterType(typeof(NetworkProfileData), 253, SerializeCustomData, DeSerializeCustomData);
     }
 
     // after room creation
@@ -123,7 +123,7 @@ public class NetwrokLobbyManager : MonoBehaviourPunCallbacks
             }
 
             RoomOptions roomOptions = new RoomOptions();
-            roomOptions.MaxPlayers = (byte)2;
+            roomOptions.MaxPlayers = 2;
             roomOptions.CustomRoomProperties = BattleCustomProperty;
             roomOptions.PlayerTtl = 20000;
 

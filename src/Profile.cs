@@ -218,8 +218,7 @@ public partial class Profile : Screen
   {
     // The false argument keeps the texture non-readable, which is enough for display and for the
     // uploader here.
-    Texture2D tex = NativeGallery.LoadImageAtPath(path, maxSize, false);
-    return tex;
+    return NativeGallery.LoadImageAtPath(path, maxSize, false);
   }
 
   private void UploadPROFILEIMAGEAPI(Texture2D myTexture)

@@ -47,8 +47,7 @@ private void PickImage(int maxSize)
 
 private Texture2D GetImageFromGallary(int maxSize, string path)
 {
-    Texture2D tex = NativeGallery.LoadImageAtPath(path, maxSize, false);
-    return tex;
+    return NativeGallery.LoadImageAtPath(path, maxSize, false);
 }
 
 

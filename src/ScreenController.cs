@@ -88,8 +88,8 @@ public class ScreenController : MonoBehaviour
 
     void VersionCheck()
     {
-        Screen screen = new VersionCheckScreen(transform);
-        (screen as VersionCheckScreen).onClickNext = () =>
+        VersionCheckScreen screen = new VersionCheckScreen(transform);
+        screen.onClickNext = () =>
         {
             ShowLanguageSelectionScreen();
         };
@@ -105,14 +105,14 @@ public class ScreenController : MonoBehaviour
 
     void ShowLanguageSelectionScreen()
     {
-        Screen screen = new LanguageSelectionScreen(transform);
+        LanguageSelectionScreen screen = new LanguageSelectionScreen(transform);
         if (DataContainer.LoginResponse != null)
         {
-            (screen as LanguageSelectionScreen).onClickNext = () => { ShowHomeScreen(); };
+            screen.onClickNext = () => { ShowHomeScreen(); };
         }
         else
         {
-            (screen as LanguageSelectionScreen).onClickNext = () => { ShowLoginScreen(); };
+            screen.onClickNext = () => { ShowLoginScreen(); };
         }
 
         SwitchScreen(screen);

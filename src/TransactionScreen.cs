@@ -15,8 +15,8 @@ public class TransactionCardScript : MonoBehaviour
     {
         amount.text = transactionInfo.amount;
         amountLabel.color = transactionInfo.amount[0] == '+' ? Color.green : Color.red ;
-        amountLabel.gameObject.SetActive( transactionInfo.amount[0] == '+' ? true : false);
-        amountLabelDeducted.gameObject.SetActive(transactionInfo.amount[0] == '+' ? false : true );
+        amountLabel.gameObject.SetActive( transactionInfo.amount[0] == '+');
+        amountLabelDeducted.gameObject.SetActive(transactionInfo.amount[0] != '+');
 
         amount.color = transactionInfo.amount[0] == '+' ? Color.green : Color.red;
         txntype.text = transactionInfo.txn_type.ToString();
@@ -37,7 +37,6 @@ public class TransactionsScreen : Screen
 
     public TransactionsScreen(Transform screenContainer) : base(screenContainer)
     {
-        var id = data.response.data.user_id.ToString();
         transactionPrefab = Resources.Load<GameObject>("Transaction");
         cardsContainer = screen.transform.Find("CardsContainer", true);
         FetchTransactionData();

@@ -9,7 +9,7 @@ using TMPro;
 class UpdateScreen
 {
     public static bool HasInit = false;
-    public readonly static string APKPath = $"{Application.persistentDataPath}/{"update.apk"}";
+    public readonly static string APKPath = $"{Application.persistentDataPath}/update.apk";
 
     readonly GameObject DownloadPage;
     readonly GameObject ErrorPage;

@@ -219,8 +219,7 @@ public class WithdrawMoneyScreen : Screen
     {
         // The texture is loaded readable, because the uploader has to read its pixels to encode
         // them. maxSize caps the longer side; the callers pass 512.
-        var tempTexture = NativeGallery.LoadImageAtPath(path, maxSize, markTextureNonReadable: false, generateMipmaps: true);
-        return tempTexture;
+        return NativeGallery.LoadImageAtPath(path, maxSize, markTextureNonReadable: false, generateMipmaps: true);
     }
 
     private void OnMenuSelected(int index)
